@@ -1,0 +1,122 @@
+using System;
+using System.Collections.Generic;
+using System.ComponentModel;
+using System.Collections.ObjectModel;
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	/// <summary>
+	/// Shows the user's bet history and opens a bet's detail page when one is selected.
+	/// </summary>
+	public class FreePlayYourBetsViewModel:BaseViewModel
+	{
+		private BetActivity selectedBet;
+		private ObservableCollection<BetActivity> bets = new ObservableCollection<BetActivity>();
+
+		public FreePlayYourBetsViewModel()
+		{}
+
+		public ObservableCollection<BetActivity> Bets
+		{
+			get
+			{
+				try{
+					return bets;
+				}catch(Exception ex) {
+					ExceptionHandler.HandleException(ex);
+				}
+				return null;
+			}
+			set
+			{
+				try{
+					if (bets != value)
+					{
+						bets = value;
+						OnPropertyChanged(new PropertyChangedEventArgs("Bets"));
+						OnPropertyChanged(new PropertyChangedEventArgs("Bets"));
+					}
+				}catch(Exception ex) {
+					ExceptionHandler.HandleException(ex);
+				}
+			}
+		}
+
+		public BetActivity SelectedBet
+		{
+			get{ 
+				try{
+					return selectedBet; 
+				}catch(Exception ex) {
+					ExceptionHandler.HandleException(ex);
+				}
+				return null;
+			}
+			set{ 
+				try{
+					if(selectedBet != value){
+						OnPropertyChanged(new PropertyChangedEventArgs("SelectedBet"));
+						// Selecting a bet requests navigation to BetDetailPage with that bet's id.
+						Messages.RequestPageSend(this, typeof(BetDetailPage), value.BetId);
+					}
+				}catch(Exception ex) {
+					ExceptionHandler.HandleException(ex);
+					return;
+				}
+				OnPropertyChanged(new PropertyChangedEventArgs("SelectedBet"));
+			}
+		}
+
+		protected async override void LoadData()
+		{
+			try{
+				// Always fetches from offset 0, capped at Stats.MyBetsMax entries.
+				List<BetActivity> response = await BetActivity.GetUserBetHistory(false, true, 0, Stats.MyBetsMax);
+				if(response == null)
+				{
+					// A null response means the load failed; the current list is kept.
+					Toast.MakeToast(Config.GetErrorMessage("bets_failed_to_load"), "Error", 4000);
+					return;
+				}else{
+					// Build the whole collection first and swap it in once, so bindings see one
+					// Bets change instead of one per item.
+					var newBets = new ObservableCollection<BetActivity>();
+					foreach (var b in response)
+					{
+						newBets.Add(b);
+					}
+					Bets = newBets;
+				}
+			}catch(Exception ex) {
+				ExceptionHandler.HandleException(ex);
+			}
+		}
+
+		protected async override void LoadMoreData()
+		{
+			try{
+				// Skipped while busy so repeated requests don't start overlapping loads.
+				if (IsBusy){
+					return;
+				}
+				LoadingMessage = "Fetching more bets...";
+				LoadData();
+			}catch(Exception ex) {
+				ExceptionHandler.HandleException(ex);
+			}
+		}
+
+		protected async override void ReloadData()
+		{
+			try{
+				// Clear first so stale bets aren't shown while the request runs.
+				Bets = new ObservableCollection<BetActivity>();
+
+				LoadData();
+			}catch(Exception ex) {
+				ExceptionHandler.HandleException(ex);
+			}
+		}
+	}
+}

@@ -1,0 +1,181 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Xamarin.Forms;
+using System.Collections.ObjectModel;
+using System.ComponentModel;
+
+namespace DalleVik
+{
+	/// <summary>
+	/// Backs the store page: lists the items the account's level allows and buys the one the user
+	/// selects.
+	/// </summary>
+	public class StoreViewModel : BaseViewModel
+	{
+		ObservableCollection<StoreItem> storeItems = new ObservableCollection<StoreItem> ();
+		StoreItem selectedStoreItem;
+		Account account;
+
+		public StoreViewModel()
+		{
+		}
+
+		public ObservableCollection<StoreItem> StoreItems 
+		{
+			get
+			{ 
+				try {
+					return storeItems;
+				} catch (Exception ex) {
+					ExceptionHandler.HandleException (ex);
+					return null;
+				}
+			}
+			set 
+			{
+				try {
+					if (storeItems != value) {
+						storeItems = value;       
+						OnPropertyChanged (new PropertyChangedEventArgs ("StoreItems"));
+						OnPropertyChanged (new PropertyChangedEventArgs ("StoreItem"));
+					}
+				} catch (Exception ex) {
+					ExceptionHandler.HandleException (ex);
+				}
+			}
+		}
+
+		public StoreItem SelectedStoreItem 
+		{
+			get 
+			{
+				try {
+					return selectedStoreItem;
+				} catch (Exception ex) {
+					ExceptionHandler.HandleException (ex);
+					return null;
+				}
+			}
+			set 
+			{
+				try {
+					// Picking an item starts a purchase straight away; PurchaseItem sets this back
+					// to null afterwards, and the null check stops that reset from starting
+					// another purchase.
+					if (selectedStoreItem != value) {
+						selectedStoreItem = value;
+						OnPropertyChanged (new PropertyChangedEventArgs ("SelectedStoreItem"));
+						OnPropertyChanged (new PropertyChangedEventArgs ("SelectedStoreItem"));
+
+						if (value != null) {
+							PurchaseItem (selectedStoreItem);
+						}
+					}
+				} catch (Exception ex) {
+					ExceptionHandler.HandleException (ex);
+				}               
+			}
+		}
+
+		/// <summary>
+		/// Adds to the current list rather than replacing it, so calling it twice shows each item
+		/// twice unless the list was cleared first.
+		/// </summary>
+		protected override async void LoadData ()
+		{
+			try {
+				account = await Account.GetAccount ();
+
+				if (account != null) {
+					List<StoreItem> items = await StoreItem.GetStoreItems ();
+
+					if (items == null) {
+						return;
+					}
+
+					foreach (StoreItem si in items) {
+						// An item shows when it has no level (0) or its level id is at most the
+						// account's type id; for example, type 2 sees levels 0, 1 and 2.
+						if (si.AccountLevelId == 0 || si.AccountLevelId <= (int)account.AccountTypeId) {
+							StoreItems.Add (si);
+						}
+					}
+				}    
+			} catch (Exception ex) {
+				ExceptionHandler.HandleException (ex);
+			}
+		}
+
+		protected override async void LoadMoreData()
+		{
+			try {
+				LoadingMessage = "Fetching more items...";
+				LoadData ();
+			} catch (Exception ex) {
+				ExceptionHandler.HandleException (ex);
+			}
+		}
+
+		protected override async void ReloadData ()
+		{
+			try {
+				// A new collection replaces the old one so the refresh starts empty and the page
+				// is notified.
+				StoreItems = new ObservableCollection<StoreItem> ();
+				LoadData ();
+			} catch (Exception ex) {
+				ExceptionHandler.HandleException (ex);
+			}
+		}
+
+		async void PurchaseItem(StoreItem storeItem)
+		{
+			try
+			{
+				if (await ((App)Application.Current).DisplayConfirmDialog("Confirm transaction", "Are you sure you want to purchase "+storeItem.Name+" for "
+					+storeItem.Price+" points?"))
+				{
+					string message = await StoreItem.PurchaseItem (storeItem.StoreItemId);
+
+					// Success is judged only by whether the text contains "error", in any case.
+					if (message.ToLower ().Contains ("error")) {
+						((App)Application.Current).DisplayAlert ("Purchase failed", message);
+					} else 
+					{
+						// The account is fetched again and the price taken off here, so the
+						// balance shown is worked out on the device rather than sent by the
+						// server.
+						Account account = await Account.GetAccount ();
+
+						if (account != null) {
+							account.Points -= storeItem.Price;
+							// Which menu field gets the new balance depends on the wallet name,
+							// compared in any case; other wallets send only the wallet name.
+							if(account.ChallengeWallet.ToLower() == "bank")
+							{
+								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ Points = account.Points });
+							} else if(account.ChallengeWallet.ToLower() == "bank 2")
+							{
+								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ Points2 = account.Points });
+							} else
+							{
+								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ ChallengeWallet = account.ChallengeWallet });
+							}
+				
+							((App)Application.Current).DisplayAlert ("Purchase successful", message + "\n\nYour new point balance is: " + account.Points + ". View store events on your account page.");
+						}
+					}
+				}
+
+				// Runs whether the user confirmed or cancelled, so the same item can be picked
+				// again.
+				SelectedStoreItem = null;
+			}
+			catch(Exception ex)
+			{
+				ExceptionHandler.HandleException (ex);
+			}
+		}
+	}
+}

@@ -160,7 +160,7 @@ namespace DalleVik
                 emailOnChatMessage = account.NotificationPreferences.Where(x => x.NotificationTypeID == 5).Select(x => x.Email).SingleOrDefault()
             };
 
-            var result = await Web.Instance.RequestDataAsync("save-account", parameters, strict: true, authenticate: true);
+            var result = await Web.Instance.RequestDataAsync("save-account", parameters, strict: true, login: true);
             // The caller receives the server's message text to show. The account object is not
             // updated from the response.
             var message = result.Data["message"].ToString();
@@ -168,12 +168,25 @@ namespace DalleVik
             return message;
         }
 
+        /// <summary>
+        /// Returns the match id when this account has an alert on the match, else null.
+        /// </summary>
+        public async Task<int?> GetMyMatchAlert(int? matchId)
+        {
+            var match = await Match.GetMatch((int)matchId);
+
+            if (match == null || !match.MatchAlertActive)
+                return null;
+
+            return matchId;
+        }
+
         public async static Task UpdateDeviceToken(string deviceToken)
         {
             // Device.OS is a TargetPlatform value. Enum.GetName sends its member name as text,
             // such as "Android", rather than its numeric value.
             var platform = Enum.GetName(typeof(TargetPlatform), Device.OS);
-            await Web.Instance.RequestDataAsync("set-device-token", new { platform, deviceToken }, strict: true, authenticate: true);
+            await Web.Instance.RequestDataAsync("set-device-token", new { platform, deviceToken }, strict: true, login: true);
         }
 
         public async static Task DeleteDeviceToken(string deviceToken)
@@ -181,7 +194,7 @@ namespace DalleVik
             // The platform text is built the same way as in UpdateDeviceToken, so both calls send
             // the same platform text for the same device.
             var platform = Enum.GetName(typeof(TargetPlatform), Device.OS);
-            await Web.Instance.RequestDataAsync("delete-device-token", new { platform, deviceToken }, strict: true, authenticate: true);
+            await Web.Instance.RequestDataAsync("delete-device-token", new { platform, deviceToken }, strict: true, login: true);
         }
 
         #region INotifyPropertyChanged

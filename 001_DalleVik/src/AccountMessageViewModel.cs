@@ -47,8 +47,8 @@ namespace DalleVik
 		{
 			try
 			{
-				// The message to load is chosen by SelectedId.
-				var accountMessage = await RestManager.GetAccountMessage(SelectedId);
+				// The message to load is chosen by the page parameter, the message id.
+				var accountMessage = await AccountMessage.GetAccountMessage((int)Parameter);
 
 				// A null result keeps the message already shown instead of clearing it.
 				if (accountMessage != null)

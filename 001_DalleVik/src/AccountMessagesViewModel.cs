@@ -156,14 +156,13 @@ namespace DalleVik
 
 				if (string.IsNullOrWhiteSpace(SearchText))
 				{
-					// Page index comes from how many messages are already shown, using integer
-					// division. With a page size of 10 and 20 loaded, page 2 is requested; with 25
-					// loaded, page 2 is requested again. An empty list always asks for page 0.
-					news = await RestManager.GetAccountMessages(CurrentUser.UserId, AccountMessages.Count == 0 ? 0 : AccountMessages.Count / System.Convert.ToInt32(Constants.NumberOfAccountMessages), Constants.NumberOfAccountMessages);
+					// The next page starts after the messages already shown; an empty list asks
+					// for the first page.
+					news = await AccountMessage.GetAccountMessages(Constants.NumberOfAccountMessages, AccountMessages.Count);
 				}
 				else
 				{
-                    news = await RestManager.GetSearchAccountMessages(CurrentUser.UserId, SearchText, Constants.NumberOfAccountMessages);
+                    news = await AccountMessage.GetAccountMessages(Constants.NumberOfAccountMessages, 0, SearchText);
 				}
 
 				// New results go into a copy of the current list, and the copy is then assigned.
@@ -231,7 +230,7 @@ namespace DalleVik
 		{
 			try
 			{
-				List<AccountMessage> news = await RestManager.GetSearchAccountMessages(CurrentUser.UserId, SearchText, Constants.NumberOfAccountMessages);
+				List<AccountMessage> news = await AccountMessage.GetAccountMessages(Constants.NumberOfAccountMessages, 0, SearchText);
 
 				// A search replaces the list instead of appending, because the search request
 				// sends no page index.

@@ -524,7 +524,7 @@ namespace DalleVik
 			{
 				// A logged-out user has no account to show, so the modal is closed instead of
 				// fetching.
-				if (!App.LoggedIn)
+				if (!IsAuthenticated)
 				{
 					PopModal();
 					return;

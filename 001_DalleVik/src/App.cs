@@ -59,6 +59,10 @@ namespace DalleVik
             {
                 try
                 {
+                    // The developer settings' API server wins over the built-in address.
+                    if (Properties.ContainsKey("apiServer"))
+                        return (string)Properties["apiServer"];
+
                     string baseUrl = "https://dallevik.example/";
                     return baseUrl;
                 }

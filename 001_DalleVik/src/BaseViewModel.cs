@@ -388,6 +388,11 @@ namespace DalleVik
             }
         }
 
+	    protected void OnPropertyChanged([System.Runtime.CompilerServices.CallerMemberName] string propertyName = null)
+		{
+		    this.OnPropertyChanged(new PropertyChangedEventArgs(propertyName));
+		}
+
 	    protected virtual void OnPropertyChanged(PropertyChangedEventArgs e)
 		{
 		    try

@@ -101,7 +101,7 @@ namespace DalleVik
 			try {
 				IsBusy = true;
 				account = await Account.GetAccount(account.AccountID);
-				trophies = await Account.GetAccountTrophies(account.AccountID, null, null);
+				trophies = await Account.GetTrophies(account.AccountID);
 				IsBusy = false;
 			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
 		}

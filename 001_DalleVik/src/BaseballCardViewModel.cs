@@ -123,7 +123,7 @@ namespace DalleVik
 		{
 			try {
 				account = await Account.GetAccount(account.AccountID);
-				trophies = await Account.GetAccountTrophies(account.AccountID, null, null);
+				trophies = await Account.GetTrophies(account.AccountID);
 			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
 		}
 

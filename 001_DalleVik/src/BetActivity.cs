@@ -67,6 +67,12 @@ namespace DalleVik
 		[JsonProperty("result")]
 		public string Result { get; set; }
 
+		[JsonProperty("results")]
+		public List<BetResult> Results { get; set; }
+
+		[JsonProperty("bet_friend_participants")]
+		public List<FollowAccount> BetFriendParticipants { get; set; }
+
 		[JsonIgnore]
 		public string MatchName
 		{

@@ -341,12 +341,12 @@ namespace DalleVik
             {
                 #region Set account match alert
 
-                Account account = await Account.GetMyAccount();
+                Account account = await Account.GetAccount();
 
                 // With no account the alert flag stays at its current value, false by default.
                 if (account != null)
                 {
-                    int? matchAlertID = await account.GetMyMatchAlert(Match.Id);
+                    int? matchAlertID = await account.GetMyMatchAlert(Match.MatchId);
 
                     // This only ever turns the flag on. A loaded view model that had it on keeps
                     // it on even if no alert is found now.

@@ -96,7 +96,7 @@ namespace DalleVik
         {
             try
             {
-                Account account = await Api.GetAccountInfo();
+                Account account = await Account.GetAccount();
             }
             catch (Exception e)
             {
@@ -124,7 +124,7 @@ namespace DalleVik
         {
             try
             {
-                Account account = await Api.GetAccountInfo();
+                Account account = await Account.GetAccount();
             }
             catch (Exception e)
             {

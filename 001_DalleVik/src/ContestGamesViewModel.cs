@@ -236,6 +236,23 @@ namespace DalleVik
             }
         }
 
+        public bool IsLastPage
+        {
+            get
+            {
+                return isLastPage;
+            }
+            set
+            {
+                if (isLastPage != value) 
+                {
+                    isLastPage = value;
+                    OnPropertyChanged (new PropertyChangedEventArgs ("IsLastPage"));
+                }
+            }
+        }
+        bool isLastPage;
+
         public bool NoMatches
         {
             get
@@ -265,7 +282,7 @@ namespace DalleVik
 
                 try
                 {
-                    var args = Args as ContestGamesViewModelArguments;
+                    var args = Parameter as ContestGamesViewModelArguments;
 
                     IsBusy = true;
                     Task<List<Match>> task = null;
@@ -285,21 +302,21 @@ namespace DalleVik
 
                             if (string.IsNullOrWhiteSpace (args.Sport))
                             {
-                                task = Juicer.GetActiveMatches (Settings.Password, Settings.Token, Settings.AccountId, Juicer.BetType.Straight, favorites);
+                                task = Match.GetMatches (limit: 20, offset: allLoadedMatches.Count, completed: PastSelected, favorites: favorites);
                             }
                             else
                             {
-                                task = Juicer.GetActiveMatchesBySport (Settings.Password, Settings.Token, Settings.AccountId, args.Sport, Juicer.BetType.Straight, favorites);
+                                task = Match.GetMatches (args.Sport, limit: 20, offset: allLoadedMatches.Count, completed: PastSelected, favorites: favorites);
                             }
                         }
                         else
                         {
-                            task = Juicer.GetActiveMatches (Settings.Password, Settings.Token, Settings.AccountId, Juicer.BetType.Straight);
+                            task = Match.GetMatches (limit: 20, offset: allLoadedMatches.Count, completed: PastSelected);
                         }                            
                     }
                     else
                     {
-                        task = Juicer.GetActiveMatches (Settings.Password, Settings.Token, Settings.AccountId, Juicer.BetType.Straight);
+                        task = Match.GetMatches (limit: 20, offset: allLoadedMatches.Count, completed: PastSelected);
                     }
 
                     var matches = await task;
@@ -384,13 +401,13 @@ namespace DalleVik
         {
             try
             {
-                var matches = await Juicer.SearchActiveMatches (Settings.Password, Settings.Token, Settings.AccountId, SearchText);
+                var matches = await Match.GetMatches (searchTerms: SearchText);
 
                 // The search call does not split past from upcoming games, so the split is done
-                // here by EndDate against UTC now. A match ending exactly now falls in neither
+                // here by StartDate against UTC now. A match ending exactly now falls in neither
                 // list.
                 var filteredMatches = matches.Where (m => PastSelected == true
-                                                    ? m.EndDate < DateTime.UtcNow : m.EndDate > DateTime.UtcNow);
+                                                    ? m.StartDate < DateTime.UtcNow : m.StartDate > DateTime.UtcNow);
 
                 AddMatchesToGroup (filteredMatches.ToList ());
             }

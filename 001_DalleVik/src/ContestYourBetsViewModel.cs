@@ -88,7 +88,7 @@ namespace DalleVik
         {
             try
             {
-                List<BetActivity> allBets = await Juicer.GetFriendBetActivity (Settings.Token, Settings.AccountId);
+                List<BetActivity> allBets = await BetActivity.GetAllBets ();
 
                 // Only bets with at least one friend participant are shown. Results are styled
                 // before a bet is added to Bets, so each row binds with its class already set.

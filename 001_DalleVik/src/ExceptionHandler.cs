@@ -4,13 +4,9 @@ using Xamarin.Forms;
 
 namespace DalleVik
 {
-    public class ExceptionHandler
+    public static class ExceptionHandler
     {
-        public ExceptionHandler ()
-        {
-        }
-
-        public static void HandleException (Exception ex)
+        public static void HandleException (this Exception ex)
         {
             // Every handled exception is reported to Insights and then the user is sent to the
             // generic error page.

@@ -111,7 +111,7 @@ namespace DalleVik
         // A null or empty message is passed on unchanged.
         var result = await FeedbackProvider.Submit(FeedbackMessage);
 
-        if (result == RequestResult.Success)
+        if (result.Exception == null)
           PopModal();
       }
       catch (Exception exception)

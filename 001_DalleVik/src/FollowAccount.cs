@@ -26,7 +26,7 @@ namespace DalleVik
 			{
 				limit = limit,
 				offset = offset
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			// Null means the request failed, which callers must tell apart from an empty list; any
 			// error is already shown to the user.
@@ -56,7 +56,7 @@ namespace DalleVik
 			{
 				limit = limit,
 				offset = offset
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			if (response.Exception != null) {
 				return null;
@@ -81,7 +81,7 @@ namespace DalleVik
 			RequestResult response = await Web.Instance.RequestDataAsync("search-following", new
 			{
 				search = searchTerms
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			if (response.Exception != null) {
 				return null;
@@ -102,7 +102,7 @@ namespace DalleVik
 			RequestResult response = await Web.Instance.RequestDataAsync("search-followers", new
 			{
 				search = searchTerms
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			if (response.Exception != null) {
 				return null;
@@ -127,7 +127,7 @@ namespace DalleVik
 			RequestResult response = await Web.Instance.RequestDataAsync("search-accounts", new
 			{
 				search = searchTerms,
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			if (response.Exception != null) {
 				return null;

@@ -221,7 +221,9 @@ namespace DalleVik
 				{
 					// The current count acts as the paging offset: with 20 accounts loaded, the
 					// next page is requested from 20.
-					var result = await FollowAccount.GetAccounts(this.Accounts.Count);
+					var result = mode == "followers" ? await FollowAccount.GetFollowers(20, this.Accounts.Count)
+						: mode == "following" ? await FollowAccount.GetFollowing(20, this.Accounts.Count)
+						: await FollowAccount.SearchFollowAccounts(null);
 					// An empty page sets NoRecords even when earlier pages are still shown.
 					if (result.Count != 0)
 					{
@@ -308,9 +310,10 @@ namespace DalleVik
 		{
 			try
 			{
-				// mode is never assigned in the shown code, so it is passed as null unless set
-				// elsewhere.
-				var result = await FollowAccount.SearchAccounts(SearchText, mode);
+				// The mode picks the list searched: followers, following, or every account.
+				var result = mode == "followers" ? await FollowAccount.SearchFollowers(SearchText)
+					: mode == "following" ? await FollowAccount.SearchFollowing(SearchText)
+					: await FollowAccount.SearchFollowAccounts(SearchText);
                     if (result.Count != 0)
 					{
 						// remove dups

@@ -330,7 +330,7 @@ namespace DalleVik
             {
                 // The account and the date are awaited one after the other, and neither is stored
                 // until both have returned; if either call throws, neither is stored.
-                var acct = await Account.GetAccount(null, null, true);
+                var acct = await Account.GetAccount(null, false, true);
                 var date = await Match.GetUpcomingMatchDate();
 
                 // This only stores the date; the one-second timer picks it up on its next tick.

@@ -253,8 +253,8 @@ namespace DalleVik
         {
             try
             {
-                var args = this.Args as FreePlayGamesViewModelArguments;
-                Contest.SetContestMode();
+                var args = this.Parameter as FreePlayGamesViewModelArguments;
+                Contest.SetContestMode(null);
 
                 if (SearchText == null || SearchText == string.Empty)
                 {
@@ -263,10 +263,10 @@ namespace DalleVik
                     // the same page and appends it again.
                     var matches = await Match.GetMatches(
                         args.Sport ?? "soccer",
-                        args.Favorites,
-                        PastSelected,
-                        pageSize: 20,
-                        pageCount: 1);
+                        favorites: args.Favorites,
+                        completed: PastSelected,
+                        limit: 20,
+                        offset: 0);
                     if (matches != null)
                         tempList.AddRange(matches);
 
@@ -323,18 +323,18 @@ namespace DalleVik
         {
             try
             {
-                var args = this.Args as FreePlayGamesViewModelArguments;
+                var args = this.Parameter as FreePlayGamesViewModelArguments;
 
                 if (!string.IsNullOrWhiteSpace(SearchText))
                 {
                     var tempList = new List<Match>();
                     var matches = await Match.GetMatches(
                         args.Sport ?? "soccer",
-                        args.Favorites,
-                        PastSelected,
-                        pageSize: 20,
-                        pageCount: 1,
-                        matchIdOrTeam: SearchText);
+                        favorites: args.Favorites,
+                        completed: PastSelected,
+                        limit: 20,
+                        offset: 0,
+                        searchTerms: SearchText);
                     if (matches != null)
                         tempList.AddRange(matches);
 

@@ -64,7 +64,7 @@ namespace DalleVik
                 IsBusy = true;
                 // The cast throws if Parameter is null or not an int, and the exception goes to
                 // the handler.
-                MatchItem = await Match.GetMatchBetSummary((int)Parameter);
+                MatchItem = await Match.GetMatch((int)Parameter);
             }
             catch (Exception e)
             {

@@ -194,7 +194,7 @@ namespace DalleVik
             {
                 // Contest mode is set before the bets are fetched, so the query runs under that
                 // mode.
-                Contest.SetContestMode();
+                Contest.SetContestMode(null);
 
                 var activeBets = await Bet.GetActiveBets();
                 // A null result leaves the previous count in place instead of resetting it to

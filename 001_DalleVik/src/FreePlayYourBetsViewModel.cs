@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.ComponentModel;
 using System.Collections.ObjectModel;
 using Xamarin.Forms;
+using Toasts.Forms.Plugin.Abstractions;
 
 namespace DalleVik
 {
@@ -71,12 +72,12 @@ namespace DalleVik
 		protected async override void LoadData()
 		{
 			try{
-				// Always fetches from offset 0, capped at Stats.MyBetsMax entries.
-				List<BetActivity> response = await BetActivity.GetUserBetHistory(false, true, 0, Stats.MyBetsMax);
+				// Always fetches the first page of the user's bets.
+				List<BetActivity> response = await BetActivity.GetAllBets();
 				if(response == null)
 				{
 					// A null response means the load failed; the current list is kept.
-					Toast.MakeToast(Config.GetErrorMessage("bets_failed_to_load"), "Error", 4000);
+					await ShowMessage("Error", Config.GetErrorMessage("bets_failed_to_load"), ToastNotificationType.Error, TimeSpan.FromMilliseconds(4000));
 					return;
 				}else{
 					// Build the whole collection first and swap it in once, so bindings see one

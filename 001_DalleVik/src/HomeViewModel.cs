@@ -29,6 +29,7 @@ namespace DalleVik
 				LogoutCommand = new Command(Logout);
 				LoginCommand = new Command(Login);
 				ShowUpcomingMatchesCommand = new Command(ShowUpcomingMatches);
+				DeveloperSettingsCommand = new Command(DeveloperSettings);
 
 				#pragma warning disable 4014
 				// The timer keeps running as long as the callback returns true, so the countdown
@@ -47,6 +48,19 @@ namespace DalleVik
 			}
 			catch (Exception e) { ExceptionHandler.HandleException(e); }
 		}
+
+		public ICommand DeveloperSettingsCommand
+		{
+			get { return developerSettingsCommand; }
+			protected set
+			{
+				if (developerSettingsCommand == value)
+					return;
+				developerSettingsCommand = value;
+				OnPropertyChanged(new PropertyChangedEventArgs(nameof(DeveloperSettingsCommand)));
+			}
+		}
+		ICommand developerSettingsCommand;
 
 		public ICommand FreePlayCommand
 		{
@@ -307,7 +321,7 @@ namespace DalleVik
 		/// Runs on every timer tick. A null date shows a placeholder and an empty display date, not
 		/// a countdown.
 		/// </summary>
-		void UpdateUpcomingMatchProperties()
+		async void UpdateUpcomingMatchProperties()
 		{
 			try
 			{
@@ -322,9 +336,9 @@ namespace DalleVik
 				// untouched until the next tick.
 				if (upcomingMatchDate <= DateTime.Now)
 				{
-					// Result blocks the timer callback until the fetch completes, and an error
-					// surfaces wrapped in an AggregateException that the catch below handles.
-					UpcomingMatchDate = Match.GetUpcomingMatchDate(true).Result;
+					// Awaited, as LoginFinished does, so the timer callback never blocks the UI
+					// thread while the fetch runs.
+					UpcomingMatchDate = await Match.GetUpcomingMatchDate(true);
 					return;
 				}
 
@@ -350,6 +364,11 @@ namespace DalleVik
 			catch (Exception e) { ExceptionHandler.HandleException(e); }
 		}
 
+		void DeveloperSettings()
+		{
+			try { DalleVik.Messages.RequestPageSend(this, typeof(DeveloperSettingsPage), null); }
+			catch (Exception e) { ExceptionHandler.HandleException(e); }
+		}
 		void FreePlay()
 		{
 			try { DalleVik.Messages.RequestPageSend(this, typeof(FreePlayPage), null); }

@@ -81,7 +81,7 @@ namespace DalleVik
 		#region Overrides
 		protected override async void LoadData ()
 		{
-			var account = await Cache.Instance.GetAccountAsync ();
+			var account = await Account.GetAccount ();
 		}
 		#endregion
 		#region Actions

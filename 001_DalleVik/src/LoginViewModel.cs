@@ -269,7 +269,7 @@ namespace DalleVik
         {
             try
             {
-                await PopModal();
+                await NavigationPage.Navigation.PopModalAsync();
                 LoginPage.Reset();
             }
             catch (Exception e)
@@ -286,20 +286,20 @@ namespace DalleVik
                 // request.
                 if (String.IsNullOrEmpty(Username))
                 {
-                    await MessageAlert("No Username Entered!", "Please enter your username.");
+                    await DisplayAlert("No Username Entered!", "Please enter your username.", null, "OK");
                     return;
                 }
 
                 if (String.IsNullOrEmpty(Password))
                 {
-                    await MessageAlert("No Password Entered!", "Please enter your password.");
+                    await DisplayAlert("No Password Entered!", "Please enter your password.", null, "OK");
                     return;
                 }
 
-                // Clears the social flag before requesting login, so the request uses username and
+                // Clears the Facebook id before signing in, so the request uses username and
                 // password.
-                Web.Instance.UseFacebook = false;
-                LoginPage.Instance.RequestLogin.Invoke();
+                Web.Instance.FacebookID = null;
+                await LoginPage.Instance.FinishAuthentication();
                 return;
             }
             catch (Exception e)

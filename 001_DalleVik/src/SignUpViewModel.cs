@@ -214,6 +214,42 @@ namespace DalleVik
         }
 
         /// <summary>
+        /// Account id 0 asks the server to create the account; a refusal such as a taken username
+        /// comes back as a validation error and is shown as an alert.
+        /// </summary>
+        async void Submit()
+        {
+            try
+            {
+                if (!await ValidateFields())
+                    return;
+
+                var account = new Account
+                {
+                    AccountID = 0,
+                    Email = EmailAddress,
+                    Username = Username,
+                    Password = Password,
+                    ReferrerAccountUsername = Referrer,
+                    NotificationPreferences = new System.Collections.Generic.List<NotificationPreference>()
+                };
+
+                var message = await Account.SaveAccount(account);
+
+                PopModal();
+                await ShowMessage("Sign Up", message);
+            }
+            catch (WebValidationException ex)
+            {
+                await DisplayAlert(ex);
+            }
+            catch (Exception ex)
+            {
+                ExceptionHandler.HandleException(ex);
+            }
+        }
+
+        /// <summary>
         /// Returns true only when every check passes. The first failing check shows its message and
         /// stops, so the user sees one error at a time. An exception also yields false.
         /// </summary>

@@ -81,7 +81,7 @@ namespace DalleVik
 			RequestResult response = await Web.Instance.RequestDataAsync("get-store-items", new
 			{
 				store_item_id = storeItemId
-			}, useSessionID: true, showErrorMessages: true);
+			}, strict: true, login: true);
 
 			if (response.Exception != null) {
 				return null;
@@ -99,7 +99,7 @@ namespace DalleVik
 			RequestResult response = await Web.Instance.RequestDataAsync("store-checkout", new
 			{
 				store_item_id = storeItemId
-			}, useSessionID: false, showErrorMessages: true);
+			}, strict: false, login: false);
 
 			// A failure is returned as text, so callers see errors and server messages as the same
 			// string; the caller looks for "error" in it.

@@ -97,7 +97,7 @@ namespace DalleVik
 					foreach (StoreItem si in items) {
 						// An item shows when it has no level (0) or its level id is at most the
 						// account's type id; for example, type 2 sees levels 0, 1 and 2.
-						if (si.AccountLevelId == 0 || si.AccountLevelId <= (int)account.AccountTypeId) {
+						if (si.AccountLevelId == 0 || si.AccountLevelId <= account.AccountLevelID) {
 							StoreItems.Add (si);
 						}
 					}
@@ -133,14 +133,14 @@ namespace DalleVik
 		{
 			try
 			{
-				if (await ((App)Application.Current).DisplayConfirmDialog("Confirm transaction", "Are you sure you want to purchase "+storeItem.Name+" for "
-					+storeItem.Price+" points?"))
+				if (await DisplayAlert("Confirm transaction", "Are you sure you want to purchase "+storeItem.Name+" for "
+					+storeItem.Price+" points?", "OK", "Cancel"))
 				{
 					string message = await StoreItem.PurchaseItem (storeItem.StoreItemId);
 
 					// Success is judged only by whether the text contains "error", in any case.
 					if (message.ToLower ().Contains ("error")) {
-						((App)Application.Current).DisplayAlert ("Purchase failed", message);
+						await DisplayAlert ("Purchase failed", message, null, "OK");
 					} else 
 					{
 						// The account is fetched again and the price taken off here, so the
@@ -150,20 +150,10 @@ namespace DalleVik
 
 						if (account != null) {
 							account.Points -= storeItem.Price;
-							// Which menu field gets the new balance depends on the wallet name,
-							// compared in any case; other wallets send only the wallet name.
-							if(account.ChallengeWallet.ToLower() == "bank")
-							{
-								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ Points = account.Points });
-							} else if(account.ChallengeWallet.ToLower() == "bank 2")
-							{
-								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ Points2 = account.Points });
-							} else
-							{
-								((App)Application.Current).mainPageGlobal.SendData (new MenuPageData{ ChallengeWallet = account.ChallengeWallet });
-							}
+							// Whatever shows the account hears of the new balance.
+							Messages.AccountUpdatedSend (this, account);
 				
-							((App)Application.Current).DisplayAlert ("Purchase successful", message + "\n\nYour new point balance is: " + account.Points + ". View store events on your account page.");
+							await DisplayAlert ("Purchase successful", message + "\n\nYour new point balance is: " + account.Points + ". View store events on your account page.", null, "OK");
 						}
 					}
 				}

@@ -184,6 +184,65 @@ namespace DalleVik
 
         private ObservableCollection<TeamMatchGroup> groupedMatches = new ObservableCollection<TeamMatchGroup>();
 
+        private int currentPage = 1;
+
+        private bool dataLoaded;
+
+        /// <summary>
+        /// The next page of games to load, counted from 1.
+        /// </summary>
+        public int CurrentPage
+        {
+            get
+            {
+                return this.currentPage;
+            }
+
+            set
+            {
+                if (this.currentPage != value)
+                {
+                    this.currentPage = value;
+
+                    this.OnPropertyChanged(new PropertyChangedEventArgs("CurrentPage"));
+                }
+            }
+        }
+
+        public int PageSize
+        {
+            get
+            {
+                return 20;
+            }
+        }
+
+        public int Offset
+        {
+            get
+            {
+                return (this.CurrentPage - 1) * this.PageSize;
+            }
+        }
+
+        public bool DataLoaded
+        {
+            get
+            {
+                return this.dataLoaded;
+            }
+
+            set
+            {
+                if (this.dataLoaded != value)
+                {
+                    this.dataLoaded = value;
+
+                    this.OnPropertyChanged(new PropertyChangedEventArgs("DataLoaded"));
+                }
+            }
+        }
+
         /// <summary>
         /// Page zero or below is routed through LoadMoreData, which sets the loading message before
         /// calling back here.
@@ -201,7 +260,7 @@ namespace DalleVik
 
                 // A failed request yields null, so the foreach below throws and the exception
                 // handler catches it; CurrentPage then stays unchanged.
-                List<TeamMatch> list = await TeamMatch.GetTeamMatches(Application.TeamId, this.PageSize, this.Offset);
+                List<TeamMatch> list = await TeamMatch.GetTeamMatches((int)this.Parameter, this.PageSize, this.Offset);
             
                 foreach (TeamMatch match in list)
                 {

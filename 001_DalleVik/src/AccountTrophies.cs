@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace DalleVik
+{
+	/// <summary>
+	/// The trophies of one account, as get-account-trophies returns them.
+	/// </summary>
+	public class AccountTrophies : List<Trophy>
+	{
+	}
+}

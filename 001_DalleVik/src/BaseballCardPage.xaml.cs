@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	public partial class BaseballCardPage : BaseContentPage
+	{
+		public BaseballCardPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

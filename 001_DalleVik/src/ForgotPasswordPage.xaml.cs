@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	public partial class ForgotPasswordPage : BaseContentPage
+	{
+		public ForgotPasswordPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	public partial class FreePlayHallofFamePage : BaseContentPage
+	{
+		public FreePlayHallofFamePage()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,15 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	/// <summary>
+	/// The resources this theme gives the pages that use it.
+	/// </summary>
+	public partial class FreePlayTheme : ContentView
+	{
+		public FreePlayTheme()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	public partial class FriendsPage : BaseContentPage
+	{
+		public FriendsPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -1,0 +1,12 @@
+using Xamarin.Forms;
+
+namespace DalleVik
+{
+	public partial class SignUpPage : BaseContentPage
+	{
+		public SignUpPage()
+		{
+			InitializeComponent();
+		}
+	}
+}

@@ -37,7 +37,7 @@ namespace DalleVik.Droid
         }
         protected async Task RequestSocialLogin()
         {
-            var currentActivity = (Activity)Context;
+            var currentActivity = (Android.App.Activity)Context;
             var page = (LoginPage)Element;
             // A fresh result on each request, so values from an earlier sign-in never leak into
             // this one.

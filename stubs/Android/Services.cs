@@ -1,0 +1,209 @@
+// Stand-in for the outside services the Android head uses: Gcm.Client (push), Xamarin.Auth and
+// Xamarin.Social (sign-in through an OAuth page), Android.Gms.Ads (the banner), and the Android
+// halves of the Toasts and Media plug-ins. None of these services exists here: push and sign-in
+// are only as far as the head needs to compile, the banner records what it was asked to show,
+// toasts are printed by the device, and a photo is a file path the device user types.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Http;
+using System.Threading.Tasks;
+using Android.App;
+using Android.Content;
+using Android.OS;
+using Android.Widget;
+using Media.Plugin.Abstractions;
+using Toasts.Forms.Plugin.Abstractions;
+using Xamarin.Auth;
+
+namespace Gcm.Client
+{
+    public abstract class GcmBroadcastReceiverBase<TService> : BroadcastReceiver where TService : GcmServiceBase
+    {
+    }
+
+    public abstract class GcmServiceBase : Service
+    {
+        protected GcmServiceBase(params string[] senderIds)
+        {
+            SenderIds = senderIds;
+        }
+
+        public string[] SenderIds { get; }
+
+        protected abstract void OnRegistered(Context context, string registrationId);
+        protected abstract void OnUnRegistered(Context context, string registrationId);
+        protected abstract void OnMessage(Context context, Intent intent);
+        protected virtual bool OnRecoverableError(Context context, string errorId) => true;
+        protected abstract void OnError(Context context, string errorId);
+    }
+}
+
+namespace Xamarin.Auth
+{
+    public class Account
+    {
+        public string Username { get; set; }
+        public Dictionary<string, string> Properties { get; set; } = new Dictionary<string, string>();
+        public CookieContainer Cookies { get; set; } = new CookieContainer();
+    }
+
+    /// <summary>A request signed with the account's access token.</summary>
+    public class Request
+    {
+        static readonly HttpClient Http = new HttpClient();
+        readonly string method;
+        readonly Uri url;
+        readonly Account account;
+
+        public Request(string method, Uri url, Account account)
+        {
+            this.method = method;
+            this.url = url;
+            this.account = account;
+        }
+
+        public async Task<Response> GetResponseAsync()
+        {
+            var address = url.ToString();
+            if (account != null && account.Properties.TryGetValue("access_token", out var token))
+                address += (address.Contains("?") ? "&" : "?") + "access_token=" + Uri.EscapeDataString(token);
+            using (var reply = await Http.SendAsync(new HttpRequestMessage(new HttpMethod(method), address)))
+                return new Response(await reply.Content.ReadAsStringAsync());
+        }
+    }
+
+    public class Response
+    {
+        readonly string text;
+
+        public Response(string text) => this.text = text;
+
+        public string GetResponseText() => text;
+    }
+}
+
+namespace Xamarin.Social
+{
+    /// <summary>
+    /// An OAuth service. Its sign-in page would be an activity showing the provider's web page;
+    /// the device has no browser, so starting it shows the page's address and ends as a cancelled
+    /// sign-in (a null account).
+    /// </summary>
+    public abstract class Service
+    {
+        readonly List<Account> savedAccounts = new List<Account>();
+
+        public string ClientId { get; set; }
+        public string ClientSecret { get; set; }
+        public string Scope { get; set; }
+        public Uri AuthorizeUrl { get; set; }
+        public Uri RedirectUrl { get; set; }
+
+        public Intent GetAuthenticateUI(Activity activity, Action<Account> completedHandler)
+        {
+            var page = AuthorizeUrl + "?client_id=" + Uri.EscapeDataString(ClientId ?? "") + "&redirect_uri=" + Uri.EscapeDataString(RedirectUrl?.ToString() ?? "") + "&scope=" + Uri.EscapeDataString(Scope ?? "");
+            var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(page));
+            intent.Started = () => Looper.MainLooper.Post(() => completedHandler(null));
+            return intent;
+        }
+
+        public void SaveAccount(Context context, Account account) => savedAccounts.Add(account);
+
+        public Request CreateRequest(string method, Uri url, Account account) => new Request(method, url, account);
+    }
+}
+
+namespace Xamarin.Social.Services
+{
+    public class FacebookService : Service
+    {
+    }
+}
+
+namespace Android.Gms.Ads
+{
+    public class AdSize
+    {
+        public static readonly AdSize Banner = new AdSize(320, 50);
+
+        public AdSize(int width, int height)
+        {
+            Width = width;
+            Height = height;
+        }
+
+        public int Width { get; }
+        public int Height { get; }
+
+        public override string ToString() => Width + "x" + Height;
+    }
+
+    public class AdRequest
+    {
+        public class Builder
+        {
+            public AdRequest Build() => new AdRequest();
+        }
+    }
+
+    /// <summary>A banner: it records its size, unit and request; no ad is fetched.</summary>
+    public class AdView : Android.Views.View
+    {
+        public AdView(Context context) : base(context)
+        {
+        }
+
+        public AdSize AdSize { get; set; }
+        public string AdUnitId { get; set; }
+        public AdRequest Request { get; private set; }
+
+        public void LoadAd(AdRequest request) => Request = request;
+
+        public override string ToString() => "ad banner " + AdSize + " for unit " + AdUnitId + (Request != null ? " (ad requested; none fetched)" : "");
+    }
+}
+
+namespace Toasts.Forms.Plugin.Droid
+{
+    /// <summary>Shows each toast as an Android toast (one line on the device screen).</summary>
+    public class ToastNotificatorImplementation : IToastNotificator
+    {
+        public static void Init() => global::Xamarin.Forms.DependencyService.Register<IToastNotificator, ToastNotificatorImplementation>();
+
+        /// <summary>Completes when the toast goes away after its duration: false, it was not tapped.</summary>
+        public async Task<bool> Notify(ToastNotificationType type, string title, string description, TimeSpan duration, object context)
+        {
+            var length = duration > TimeSpan.FromSeconds(2) ? ToastLength.Long : ToastLength.Short;
+            Toast.MakeText(global::Xamarin.Forms.Forms.Context, "[" + type + "] " + title + (string.IsNullOrEmpty(description) ? "" : " - " + description), length).Show();
+            await Task.Delay(duration);
+            return false;
+        }
+    }
+}
+
+namespace Media.Plugin
+{
+    /// <summary>Picking or taking a photo asks the device user for an image file path (blank: none).</summary>
+    public class MediaImplementation : IMedia
+    {
+        public Task<MediaFile> PickPhotoAsync() => Ask("Pick a photo: type the path of an image file (blank for none)");
+
+        public Task<MediaFile> TakePhotoAsync(StoreCameraMediaOptions options) => Ask("Take a photo: type the path of an image file (blank for none)");
+
+        static Task<MediaFile> Ask(string question)
+        {
+            var result = new TaskCompletionSource<MediaFile>();
+            new AlertDialog(question, null, Enumerable.Empty<string>(), true, answer =>
+            {
+                var path = answer?.Trim();
+                if (!string.IsNullOrEmpty(path) && !File.Exists(path))
+                    Toast.MakeText(global::Xamarin.Forms.Forms.Context, "No such file: " + path, ToastLength.Short).Show();
+                result.SetResult(string.IsNullOrEmpty(path) || !File.Exists(path) ? null : new MediaFile(path, () => File.OpenRead(path)));
+            }).Show();
+            return result.Task;
+        }
+    }
+}

@@ -1,8 +1,9 @@
 // Stand-in for the outside services the Android head uses: Gcm.Client (push), Xamarin.Auth and
 // Xamarin.Social (sign-in through an OAuth page), Android.Gms.Ads (the banner), and the Android
-// halves of the Toasts and Media plug-ins. None of these services exists here: push and sign-in
-// are only as far as the head needs to compile, the banner records what it was asked to show,
-// toasts are printed by the device, and a photo is a file path the device user types.
+// halves of the Toasts and Media plug-ins. None of these services exists here: push is only as far
+// as the head needs to compile, sign-in asks the device user for the account, the banner records
+// what it was asked to show, toasts are printed by the device, and a photo is a file path the
+// device user types.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -50,28 +51,32 @@ namespace Xamarin.Auth
         public CookieContainer Cookies { get; set; } = new CookieContainer();
     }
 
-    /// <summary>A request signed with the account's access token.</summary>
+    /// <summary>
+    /// A request signed with the account: the provider is not reached; its profile request (/me)
+    /// is answered from what the device user entered at sign-in.
+    /// </summary>
     public class Request
     {
-        static readonly HttpClient Http = new HttpClient();
-        readonly string method;
         readonly Uri url;
         readonly Account account;
 
         public Request(string method, Uri url, Account account)
         {
-            this.method = method;
             this.url = url;
             this.account = account;
         }
 
-        public async Task<Response> GetResponseAsync()
+        public Task<Response> GetResponseAsync()
         {
-            var address = url.ToString();
-            if (account != null && account.Properties.TryGetValue("access_token", out var token))
-                address += (address.Contains("?") ? "&" : "?") + "access_token=" + Uri.EscapeDataString(token);
-            using (var reply = await Http.SendAsync(new HttpRequestMessage(new HttpMethod(method), address)))
-                return new Response(await reply.Content.ReadAsStringAsync());
+            if (account == null || url.AbsolutePath.TrimEnd('/') != "/me")
+                return Task.FromResult(new Response("{\"error\": {\"message\": \"Unsupported request\"}}"));
+            var profile = new System.Text.Json.Nodes.JsonObject
+            {
+                ["id"] = account.Properties["id"],
+                ["email"] = account.Properties["email"],
+                ["verified"] = true
+            };
+            return Task.FromResult(new Response(profile.ToJsonString()));
         }
     }
 
@@ -88,9 +93,8 @@ namespace Xamarin.Auth
 namespace Xamarin.Social
 {
     /// <summary>
-    /// An OAuth service. Its sign-in page would be an activity showing the provider's web page;
-    /// the device has no browser, so starting it shows the page's address and ends as a cancelled
-    /// sign-in (a null account).
+    /// An OAuth service. Its sign-in page is a dialog on the device that asks for the account's id
+    /// and e-mail address; blank cancels (a null account).
     /// </summary>
     public abstract class Service
     {
@@ -106,7 +110,14 @@ namespace Xamarin.Social
         {
             var page = AuthorizeUrl + "?client_id=" + Uri.EscapeDataString(ClientId ?? "") + "&redirect_uri=" + Uri.EscapeDataString(RedirectUrl?.ToString() ?? "") + "&scope=" + Uri.EscapeDataString(Scope ?? "");
             var intent = new Intent(Intent.ActionView, Android.Net.Uri.Parse(page));
-            intent.Started = () => Looper.MainLooper.Post(() => completedHandler(null));
+            intent.Started = () => new AlertDialog("Sign in at " + page, "Type the account's id and e-mail address (blank cancels)", Enumerable.Empty<string>(), true, answer =>
+            {
+                var fields = (answer ?? "").Split(' ', StringSplitOptions.RemoveEmptyEntries);
+                Account account = null;
+                if (fields.Length == 2)
+                    account = new Account { Username = fields[1], Properties = { ["id"] = fields[0], ["email"] = fields[1] } };
+                Looper.MainLooper.Post(() => completedHandler(account));
+            }).Show();
             return intent;
         }
 

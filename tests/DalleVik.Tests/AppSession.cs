@@ -29,7 +29,13 @@ namespace DalleVik.Tests
         /// </summary>
         public static DeviceHost Restart(string username = null, string password = null)
         {
+            var stopped = Application.Current;
             Device?.Stop();
+            // A phone ends the process with the app; here the stopped app must stop answering the
+            // new one's page requests.
+            if (stopped != null)
+                Messages.RequestPageUnsubscribe(stopped);
+            LoginPage.Reset();
             File.Delete(propertiesFile);
             Server.State.Reset();
             DeviceHost.SaveProperty(propertiesFile, "username", username);
@@ -47,6 +53,8 @@ namespace DalleVik.Tests
             if (Device == null || Device.IsFinished)
                 Restart();
             Server.State.Reset();
+            while (Device.Dialog != null)
+                Device.Do("back");
             Device.Invoke(() =>
             {
                 var navigation = ((App)Application.Current).NavigationPage.Navigation;
@@ -60,7 +68,7 @@ namespace DalleVik.Tests
             });
             Device.Settle();
             if (username != null)
-                Device.Invoke(() => Web.Instance.AuthenticateAsync());
+                Device.Invoke(() => LoginPage.Instance.FinishAuthentication());
             Device.Settle();
             Device.Invoke(() =>
             {

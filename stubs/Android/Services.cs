@@ -1,14 +1,16 @@
 // Stand-in for the outside services the Android head uses: Gcm.Client (push), Xamarin.Auth and
 // Xamarin.Social (sign-in through an OAuth page), Android.Gms.Ads (the banner), and the Android
-// halves of the Toasts and Media plug-ins. None of these services exists here: push and sign-in
-// are only as far as the head needs to compile, the banner records what it was asked to show,
-// toasts are printed by the device, and a photo is a file path the device user types.
+// halves of the Toasts and Media plug-ins. None of these services exists here: push registration
+// issues its own registration id and hands it to the app's push service, sign-in is only as far
+// as the head needs to compile, the banner records what it was asked to show, toasts are printed
+// by the device, and a photo is a file path the device user types.
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Http;
+using System.Reflection;
 using System.Threading.Tasks;
 using Android.App;
 using Android.Content;
@@ -20,6 +22,54 @@ using Xamarin.Auth;
 
 namespace Gcm.Client
 {
+    /// <summary>
+    /// Push registration. There is no push service: Register issues a registration id (the same
+    /// one until UnRegister) and delivers it, as the broadcast receiver would, to the app's push
+    /// service (the TService of its [BroadcastReceiver] GcmBroadcastReceiverBase) on the UI loop.
+    /// </summary>
+    public static class GcmClient
+    {
+        static string registrationId;
+
+        /// <summary>The device always has the push service.</summary>
+        public static void CheckDevice(Context context)
+        {
+        }
+
+        /// <summary>Fails, as the real check does, when the app declares no push receiver.</summary>
+        public static void CheckManifest(Context context) => ServiceType(context);
+
+        public static void Register(Context context, params string[] senderIds)
+        {
+            var id = registrationId ??= "gcm-" + Guid.NewGuid().ToString("N");
+            Deliver(context, service => service.HandleRegistered(context, id));
+        }
+
+        public static void UnRegister(Context context)
+        {
+            var id = registrationId;
+            registrationId = null;
+            Deliver(context, service => service.HandleUnRegistered(context, id));
+        }
+
+        public static string GetRegistrationId(Context context) => registrationId ?? "";
+
+        public static bool IsRegistered(Context context) => registrationId != null;
+
+        static Type ServiceType(Context context)
+        {
+            var receiver = context.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<BroadcastReceiverAttribute>() != null
+                && t.BaseType != null && t.BaseType.IsGenericType && t.BaseType.GetGenericTypeDefinition() == typeof(GcmBroadcastReceiverBase<>));
+            return receiver?.BaseType.GetGenericArguments()[0] ?? throw new InvalidOperationException("The app declares no [BroadcastReceiver] GcmBroadcastReceiverBase<TService>.");
+        }
+
+        static void Deliver(Context context, Action<GcmServiceBase> action)
+        {
+            var service = (GcmServiceBase)Activator.CreateInstance(ServiceType(context));
+            Looper.MainLooper.Post(() => action(service));
+        }
+    }
+
     public abstract class GcmBroadcastReceiverBase<TService> : BroadcastReceiver where TService : GcmServiceBase
     {
     }
@@ -38,6 +88,9 @@ namespace Gcm.Client
         protected abstract void OnMessage(Context context, Intent intent);
         protected virtual bool OnRecoverableError(Context context, string errorId) => true;
         protected abstract void OnError(Context context, string errorId);
+
+        internal void HandleRegistered(Context context, string registrationId) => OnRegistered(context, registrationId);
+        internal void HandleUnRegistered(Context context, string registrationId) => OnUnRegistered(context, registrationId);
     }
 }
 

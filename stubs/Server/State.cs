@@ -15,7 +15,7 @@ namespace DalleVik.Server
     /// Data["matches"], ...), plus the sessions. Requests run one at a time under SyncRoot; a test
     /// that changes the data directly does so between requests (or under SyncRoot).
     /// </summary>
-    public class State
+    public partial class State
     {
         public const string SessionCookie = "session";
 
@@ -61,6 +61,8 @@ namespace DalleVik.Server
                 ["upcoming-match"] = UpcomingMatch,
                 ["save-account"] = SaveAccount,
                 ["reset-password-request"] = ResetPasswordRequest,
+                ["set-device-token"] = SetDeviceToken,
+                ["delete-device-token"] = DeleteDeviceToken,
             };
 
             Reset();

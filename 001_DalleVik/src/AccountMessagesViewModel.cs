@@ -183,6 +183,10 @@ namespace DalleVik
 				}
 
 				AccountMessages = tmpNews;
+
+				// Only the unfiltered list is kept for clearing the search.
+				if (string.IsNullOrWhiteSpace(SearchText))
+					allLoadedAccountMessages = tmpNews;
 			}
 			catch (Exception ex)
 			{

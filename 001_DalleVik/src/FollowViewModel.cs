@@ -219,12 +219,14 @@ namespace DalleVik
 		{
 				try
 				{
+					// The mode arrives as the page parameter: "following", "followers" or "find".
+					mode = Parameter as string;
 					// The current count acts as the paging offset: with 20 accounts loaded, the
 					// next page is requested from 20.
 					var result = mode == "followers" ? await FollowAccount.GetFollowers(20, this.Accounts.Count)
 						: mode == "following" ? await FollowAccount.GetFollowing(20, this.Accounts.Count)
 						: await FollowAccount.SearchFollowAccounts(null);
-					// An empty page sets NoRecords even when earlier pages are still shown.
+					// An empty page sets NoRecords only when no earlier page is shown.
 					if (result.Count != 0)
 					{
 						// remove dups
@@ -248,7 +250,7 @@ namespace DalleVik
 					}
 					else
 					{
-						NoRecords = true;
+						NoRecords = this.Accounts.Count == 0;
 					}
 
 					// Points at the live collection, not a copy, so the two stay the same object.

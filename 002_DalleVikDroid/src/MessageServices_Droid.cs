@@ -6,6 +6,8 @@ using Android.Net;
 using Android.Gms.Ads;
 using Java.Lang;
 
+[assembly: Xamarin.Forms.Dependency(typeof(DalleVik.Droid.MessageServices_Droid))]
+
 namespace DalleVik.Droid
 {
     /// <summary>

@@ -1,7 +1,7 @@
 // Stand-in for the Android phone (the host part, reusable by tests): it stores the saved
 // properties, launches the head's [Activity(MainLauncher = true)] activity on its own UI thread,
-// shows the top page as text, and performs the screen commands (tap, type, toggle, back, wait,
-// dialog answers). Everything that touches the app runs on the UI loop thread.
+// shows the top page as text, and performs the screen commands (tap, type, toggle, scroll, back,
+// wait, dialog answers). Everything that touches the app runs on the UI loop thread.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -294,8 +294,10 @@ namespace TextDevice
                     Invoke(() => Toggle(Number(words, 2)));
                 else if (verb == "back")
                     Invoke(() => Activity.OnBackPressed());
+                else if (verb == "scroll")
+                    Invoke(ScrollToEnd);
                 else if (verb != "")
-                    throw new DeviceCommandException("Unknown command '" + verb + "': tap N, type N text, toggle N, back, wait S, quit.");
+                    throw new DeviceCommandException("Unknown command '" + verb + "': tap N, type N text, toggle N, scroll, back, wait S, quit.");
                 Settle();
                 return IsFinished ? "(the app was closed)" : Screen();
             }
@@ -392,6 +394,14 @@ namespace TextDevice
             }
         }
 
+        /// <summary>Scrolls every list on the screen to its end: its last row appears, as on a phone (lists load more then).</summary>
+        void ScrollToEnd()
+        {
+            Screen();
+            foreach (var list in targets.Select(t => t.List).Where(l => l != null).Distinct().ToList())
+                list.SendCellAppearing((Cell)targets.Last(t => t.List == list).Element);
+        }
+
         void Toggle(int number)
         {
             if (!(targets[number - 1].Element is Switch toggle))
@@ -418,6 +428,9 @@ namespace TextDevice
                 looper.Quit();
                 uiThread.Join(TimeSpan.FromSeconds(5));
                 Unsubscribe();
+                // The app's process ends with it: a later Start must not find the old App still
+                // subscribed (it would answer every page request too, on the new app's pages).
+                typeof(MessagingCenter).GetMethod("ClearSubscribers", BindingFlags.NonPublic | BindingFlags.Static).Invoke(null, null);
             }
         }
 

@@ -1,7 +1,7 @@
 // Stand-in for the Android phone (the program): `--api URL` stores the game server's address in
 // the app's saved properties, `--properties FILE` picks the file they persist in between runs;
 // then it starts the app, prints the screen, and reads one command a line from standard input
-// (tap N, type N text, toggle N, back, wait S, quit), printing the screen after each.
+// (tap N, type N text, toggle N, scroll, back, wait S, quit), printing the screen after each.
 using System;
 using TextDevice;
 

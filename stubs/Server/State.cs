@@ -15,7 +15,7 @@ namespace DalleVik.Server
     /// Data["matches"], ...), plus the sessions. Requests run one at a time under SyncRoot; a test
     /// that changes the data directly does so between requests (or under SyncRoot).
     /// </summary>
-    public class State
+    public partial class State
     {
         public const string SessionCookie = "session";
 
@@ -61,6 +61,17 @@ namespace DalleVik.Server
                 ["upcoming-match"] = UpcomingMatch,
                 ["save-account"] = SaveAccount,
                 ["reset-password-request"] = ResetPasswordRequest,
+                ["get-following"] = GetFollowing,
+                ["get-followers"] = GetFollowers,
+                ["search-following"] = SearchFollowing,
+                ["search-followers"] = SearchFollowers,
+                ["search-accounts"] = SearchAccounts,
+                ["invite-template-email"] = InviteTemplateEmail,
+                ["invite-template-text"] = InviteTemplateText,
+                ["get-account-messages"] = GetAccountMessages,
+                ["submit-feedback"] = SubmitFeedback,
+                ["get-favorites"] = GetFavorites,
+                ["toggle-favorite"] = ToggleFavorite,
             };
 
             Reset();

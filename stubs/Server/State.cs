@@ -63,6 +63,17 @@ namespace DalleVik.Server
                 ["reset-password-request"] = ResetPasswordRequest,
                 ["set-device-token"] = SetDeviceToken,
                 ["delete-device-token"] = DeleteDeviceToken,
+                ["get-following"] = GetFollowing,
+                ["get-followers"] = GetFollowers,
+                ["search-following"] = SearchFollowing,
+                ["search-followers"] = SearchFollowers,
+                ["search-accounts"] = SearchAccounts,
+                ["invite-template-email"] = InviteTemplateEmail,
+                ["invite-template-text"] = InviteTemplateText,
+                ["get-account-messages"] = GetAccountMessages,
+                ["submit-feedback"] = SubmitFeedback,
+                ["get-favorites"] = GetFavorites,
+                ["toggle-favorite"] = ToggleFavorite,
             };
 
             Reset();

@@ -29,12 +29,7 @@ namespace DalleVik.Tests
         /// </summary>
         public static DeviceHost Restart(string username = null, string password = null)
         {
-            var stopped = Application.Current;
             Device?.Stop();
-            // A phone ends the process with the app; here the stopped app must stop answering the
-            // new one's page requests.
-            if (stopped != null)
-                Messages.RequestPageUnsubscribe(stopped);
             LoginPage.Reset();
             File.Delete(propertiesFile);
             Server.State.Reset();

@@ -86,7 +86,7 @@ namespace DalleVik
             if (result.Exception != null)
                 return null;
 
-            var data = result.Data.ToString();
+            var data = result.Data["trophies"].ToString();
             var achievements = JsonConvert.DeserializeObject<AccountTrophies>(data);
             return achievements;
         }

@@ -94,14 +94,14 @@ namespace DalleVik
 		}
 
 		/// <summary>
-		/// account must already hold an ID before loading. IsBusy stays true if a request throws.
+		/// Loads by the account ID the page was opened with. IsBusy stays true if a request throws.
 		/// </summary>
 		protected override async void LoadData()
 		{
 			try {
 				IsBusy = true;
-				account = await Account.GetAccount(account.AccountID);
-				trophies = await Account.GetTrophies(account.AccountID);
+				Account = await Account.GetAccount((int)Parameter);
+				Trophies = await Account.GetTrophies(account.AccountID);
 				IsBusy = false;
 			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
 		}

@@ -116,14 +116,17 @@ namespace DalleVik
 		}
 
 		/// <summary>
-		/// Refreshes the account and trophies by the current account's ID, so account must be set
-		/// before this runs. Results go to the fields, not the properties.
+		/// Loads the account and trophies by the account ID the page was opened with, then offers
+		/// Follow or Unfollow as a toggle does.
 		/// </summary>
 		protected override async void LoadData()
 		{
 			try {
-				account = await Account.GetAccount(account.AccountID);
-				trophies = await Account.GetTrophies(account.AccountID);
+				Account = await Account.GetAccount((int)Parameter);
+				Trophies = await Account.GetTrophies(account.AccountID);
+
+				FollowVisible = Web.Instance.Username != Account.Username && !Account.Following;
+				UnfollowVisible = Web.Instance.Username != Account.Username && Account.Following;
 			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
 		}
 

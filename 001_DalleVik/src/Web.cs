@@ -270,7 +270,7 @@ namespace DalleVik
 
                 httpClient.DefaultRequestHeaders.Accept.Add(new MediaTypeWithQualityHeaderValue("image/jpeg"));
 
-                var httpMessage = await client.PostAsync(path, requestContent);
+                var httpMessage = await httpClient.PostAsync(path, requestContent);
 
                 return httpMessage;
             }

@@ -22,5 +22,16 @@ namespace DalleVik.Droid
 
             LoadApplication(new App());
         }
+
+        /// <summary>
+        /// The app stops hearing page requests with its activity, or a later start in the same
+        /// process would open every page twice.
+        /// </summary>
+        protected override void OnDestroy()
+        {
+            Messages.RequestPageUnsubscribe(Xamarin.Forms.Application.Current);
+
+            base.OnDestroy();
+        }
     }
 }

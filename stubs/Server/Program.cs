@@ -144,10 +144,15 @@ namespace DalleVik.Server
                     throw new ApiError("resource_error", "Only POST is served.");
                 }
 
+                // The bytes are kept for a multipart upload, which is not JSON.
+                var raw = new MemoryStream();
+                context.Request.InputStream.CopyTo(raw);
+                bool multipart = (context.Request.ContentType ?? "").StartsWith("multipart/", StringComparison.OrdinalIgnoreCase);
+
                 string text;
-                using (var reader = new StreamReader(context.Request.InputStream, Encoding.UTF8))
+                using (var reader = new StreamReader(new MemoryStream(raw.ToArray()), Encoding.UTF8))
                 {
-                    text = reader.ReadToEnd();
+                    text = multipart ? null : reader.ReadToEnd();
                 }
 
                 JsonNode body;
@@ -160,7 +165,10 @@ namespace DalleVik.Server
                     throw new ApiError("validation_error", "The request body is not JSON: " + e.Message);
                 }
 
-                var request = new Request(url.Substring("/scrapi/".Length).Trim('/'), body, ParseCookies(context.Request.Headers["Cookie"]));
+                var request = new Request(url.Substring("/scrapi/".Length).Trim('/'), body, ParseCookies(context.Request.Headers["Cookie"]))
+                {
+                    ContentType = context.Request.ContentType, Raw = raw.ToArray()
+                };
 
                 result = State.Handle(request);
 
@@ -238,6 +246,13 @@ namespace DalleVik.Server
         public IDictionary<string, string> Cookies { get; }
 
         public List<string> SetCookies { get; } = new List<string>();
+
+        /// <summary>
+        /// The body as sent and its content type (a multipart upload has no JSON body).
+        /// </summary>
+        public string ContentType { get; set; }
+
+        public byte[] Raw { get; set; }
 
         public int? AccountId { get; set; }
 

@@ -15,7 +15,7 @@ namespace DalleVik.Server
     /// Data["matches"], ...), plus the sessions. Requests run one at a time under SyncRoot; a test
     /// that changes the data directly does so between requests (or under SyncRoot).
     /// </summary>
-    public class State
+    public partial class State
     {
         public const string SessionCookie = "session";
 
@@ -61,6 +61,11 @@ namespace DalleVik.Server
                 ["upcoming-match"] = UpcomingMatch,
                 ["save-account"] = SaveAccount,
                 ["reset-password-request"] = ResetPasswordRequest,
+                ["upload-image"] = UploadImage,
+                ["get-account-trophies"] = GetAccountTrophies,
+                ["toggle-follow"] = ToggleFollow,
+                ["get-store-items"] = GetStoreItems,
+                ["store-checkout"] = StoreCheckout,
             };
 
             Reset();

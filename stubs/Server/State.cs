@@ -74,6 +74,11 @@ namespace DalleVik.Server
                 ["submit-feedback"] = SubmitFeedback,
                 ["get-favorites"] = GetFavorites,
                 ["toggle-favorite"] = ToggleFavorite,
+                ["upload-image"] = UploadImage,
+                ["get-account-trophies"] = GetAccountTrophies,
+                ["toggle-follow"] = ToggleFollow,
+                ["get-store-items"] = GetStoreItems,
+                ["store-checkout"] = StoreCheckout,
             };
 
             Reset();

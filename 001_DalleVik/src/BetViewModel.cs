@@ -117,8 +117,8 @@ namespace DalleVik
         }
 
         /// <summary>
-        /// Match must be set before LoadData and before any command runs, since all of them read
-        /// Match.Id or pass Match on.
+        /// LoadData sets it from the match id the page is opened with; the commands read
+        /// Match.MatchId or pass Match on.
         /// </summary>
         public Match Match
         {
@@ -332,13 +332,15 @@ namespace DalleVik
         }
 
         /// <summary>
-        /// Looks up whether the signed-in user has an alert on this match and lights the toggle if
-        /// so.
+        /// Loads the match, then looks up whether the signed-in user has an alert on it and lights
+        /// the toggle if so.
         /// </summary>
         protected async override void LoadData()
         {
             try
             {
+                Match = await Match.GetMatch((int)Parameter);
+
                 #region Set account match alert
 
                 Account account = await Account.GetAccount();

@@ -246,14 +246,14 @@ namespace DalleVik
 
         /// <summary>
         /// Only loads when there is no search text; with search text, ReloadData sends the request
-        /// through SearchData. Args must be a FreePlayGamesViewModelArguments, since args is
-        /// dereferenced without a null check.
+        /// through SearchData. A page opened with no arguments (the home page, the footer) lists the
+        /// default sport.
         /// </summary>
         protected async override void LoadData()
         {
             try
             {
-                var args = this.Parameter as FreePlayGamesViewModelArguments;
+                var args = this.Parameter as FreePlayGamesViewModelArguments ?? new FreePlayGamesViewModelArguments();
                 Contest.SetContestMode(null);
 
                 if (SearchText == null || SearchText == string.Empty)
@@ -323,7 +323,7 @@ namespace DalleVik
         {
             try
             {
-                var args = this.Parameter as FreePlayGamesViewModelArguments;
+                var args = this.Parameter as FreePlayGamesViewModelArguments ?? new FreePlayGamesViewModelArguments();
 
                 if (!string.IsNullOrWhiteSpace(SearchText))
                 {

@@ -103,6 +103,10 @@ namespace TextDevice
                 host.uiThread.Start();
                 ready.Wait();
             }
+            // A new process would hold nothing of an app started before: a stopped one (Stop lets
+            // go of it) is collected, so its weak MessagingCenter subscriptions answer no more.
+            GC.Collect();
+            GC.WaitForPendingFinalizers();
             if (failure != null)
             {
                 host.Unsubscribe();
@@ -415,6 +419,8 @@ namespace TextDevice
             finally
             {
                 stopped = true;
+                Activity = null;
+                targets = null;
                 looper.Quit();
                 uiThread.Join(TimeSpan.FromSeconds(5));
                 Unsubscribe();

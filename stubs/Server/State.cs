@@ -15,7 +15,7 @@ namespace DalleVik.Server
     /// Data["matches"], ...), plus the sessions. Requests run one at a time under SyncRoot; a test
     /// that changes the data directly does so between requests (or under SyncRoot).
     /// </summary>
-    public class State
+    public partial class State
     {
         public const string SessionCookie = "session";
 
@@ -61,6 +61,13 @@ namespace DalleVik.Server
                 ["upcoming-match"] = UpcomingMatch,
                 ["save-account"] = SaveAccount,
                 ["reset-password-request"] = ResetPasswordRequest,
+                ["get-matches"] = GetMatches,
+                ["get-match"] = GetMatch,
+                ["get-match-bets"] = GetMatchBets,
+                ["toggle-match-alert"] = ToggleMatchAlert,
+                ["get-team-matches"] = GetTeamMatches,
+                ["active-bets"] = ActiveBets,
+                ["bet"] = PlaceBet,
             };
 
             Reset();
@@ -468,7 +475,7 @@ namespace DalleVik.Server
             return list;
         }
 
-        // A *_date string such as "-2d", "+2h" or "+90m" becomes a date that far from ResetTime.
+        // A date or *_date string such as "-2d", "+2h" or "+90m" becomes a date that far from ResetTime.
         private void ResolveDates(JsonNode node)
         {
             if (node is JsonObject obj)
@@ -476,7 +483,7 @@ namespace DalleVik.Server
                 foreach (string key in obj.Select(p => p.Key).ToList())
                 {
                     var value = obj[key];
-                    Match offset = key.EndsWith("_date", StringComparison.Ordinal) && value is JsonValue v && v.TryGetValue(out string text) ? DateOffset.Match(text) : null;
+                    Match offset = (key == "date" || key.EndsWith("_date", StringComparison.Ordinal)) && value is JsonValue v && v.TryGetValue(out string text) ? DateOffset.Match(text) : null;
 
                     if (offset != null && offset.Success)
                     {

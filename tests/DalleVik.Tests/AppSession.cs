@@ -39,6 +39,17 @@ namespace DalleVik.Tests
         }
 
         /// <summary>
+        /// The app closed and started again as a returning user: its saved properties and the
+        /// server's state are kept.
+        /// </summary>
+        public static DeviceHost Relaunch()
+        {
+            Device.Stop();
+            Device = DeviceHost.Start(Server.BaseUrl, propertiesFile);
+            return Device;
+        }
+
+        /// <summary>
         /// The shared app on its home page with the server at its seed, signed in as the user, or
         /// signed out when username is null.
         /// </summary>

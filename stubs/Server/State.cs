@@ -79,6 +79,13 @@ namespace DalleVik.Server
                 ["toggle-follow"] = ToggleFollow,
                 ["get-store-items"] = GetStoreItems,
                 ["store-checkout"] = StoreCheckout,
+                ["get-matches"] = GetMatches,
+                ["get-match"] = GetMatch,
+                ["get-match-bets"] = GetMatchBets,
+                ["toggle-match-alert"] = ToggleMatchAlert,
+                ["get-team-matches"] = GetTeamMatches,
+                ["active-bets"] = ActiveBets,
+                ["bet"] = PlaceBet,
             };
 
             Reset();
@@ -486,7 +493,7 @@ namespace DalleVik.Server
             return list;
         }
 
-        // A *_date string such as "-2d", "+2h" or "+90m" becomes a date that far from ResetTime.
+        // A date or *_date string such as "-2d", "+2h" or "+90m" becomes a date that far from ResetTime.
         private void ResolveDates(JsonNode node)
         {
             if (node is JsonObject obj)
@@ -494,7 +501,7 @@ namespace DalleVik.Server
                 foreach (string key in obj.Select(p => p.Key).ToList())
                 {
                     var value = obj[key];
-                    Match offset = key.EndsWith("_date", StringComparison.Ordinal) && value is JsonValue v && v.TryGetValue(out string text) ? DateOffset.Match(text) : null;
+                    Match offset = (key == "date" || key.EndsWith("_date", StringComparison.Ordinal)) && value is JsonValue v && v.TryGetValue(out string text) ? DateOffset.Match(text) : null;
 
                     if (offset != null && offset.Success)
                     {

@@ -377,7 +377,8 @@ namespace DalleVik
             try
             {
                 // A fresh collection is swapped in before loading because AddMatchesToGroup
-                // appends into whatever GroupedMatches currently holds.
+                // appends into whatever GroupedMatches currently holds. A load starts again from
+                // the first page, as LoadData pages by the count of matches kept.
                 GroupedMatches = new ObservableCollection<MatchGroup> ();
 
                 if (!string.IsNullOrWhiteSpace (SearchText))
@@ -386,6 +387,7 @@ namespace DalleVik
                 }
                 else
                 {
+                    allLoadedMatches.Clear ();
                     LoadData ();
                 }
             }

@@ -161,11 +161,12 @@ namespace DalleVik
 
 		#region Load data
 		/// <summary>
-		/// Nothing is loaded here; Contest is expected to be set from outside before the commands
-		/// are used.
+		/// Loads the contest from the id the page is opened with; the commands use it.
 		/// </summary>
 		protected async override void LoadData()
 		{
+			try { Contest = await DalleVik.Contest.GetContest((int)Parameter); }
+			catch (Exception e) { ExceptionHandler.HandleException(e); }
 		}
 		#endregion
 

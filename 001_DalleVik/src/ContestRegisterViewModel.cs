@@ -58,8 +58,8 @@ namespace DalleVik
 
 		private Contest contest;
 		/// <summary>
-		/// Contest must be set before either command runs, since both dereference it without a null
-		/// check.
+		/// LoadData sets it from the contest id the page is opened with; both commands dereference
+		/// it without a null check.
 		/// </summary>
 		public Contest Contest
 		{
@@ -91,6 +91,21 @@ namespace DalleVik
 				{
 					ExceptionHandler.HandleException(e);
 				}
+			}
+		}
+
+		/// <summary>
+		/// Loads the contest from the id the page is opened with.
+		/// </summary>
+		protected override async void LoadData()
+		{
+			try
+			{
+				this.Contest = await DalleVik.Contest.GetContest((int)this.Parameter);
+			}
+			catch (Exception e)
+			{
+				ExceptionHandler.HandleException(e);
 			}
 		}
 

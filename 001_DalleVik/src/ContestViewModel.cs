@@ -207,5 +207,25 @@ namespace DalleVik
 		public ContestViewModel()
 		{
 		}
+
+		/// <summary>
+		/// Loads both lists and sets their empty-state flags; the register and unregister pages
+		/// run it again when they return here.
+		/// </summary>
+		protected override async void LoadData()
+		{
+			try
+			{
+				RegisteredContests = await Contest.GetRegisteredContests(true);
+				NoRegisteredContests = RegisteredContests.Count == 0;
+
+				UpcomingContests = await Contest.GetUpcomingContests();
+				NoUpcomingContests = UpcomingContests.Count == 0;
+			}
+			catch (Exception exception)
+			{
+				ExceptionHandler.HandleException(exception);
+			}
+		}
 	}
 }

@@ -45,8 +45,8 @@ namespace DalleVik.Server
 
         // Body: { sport (a sport name; null or "null": all), latest (not used), limit, offset,
         // completed, started, searchTerms (comma separated; a team's location or name, or a match
-        // id), favorites } — null flags filter nothing. Upcoming first by start; completed ones
-        // newest first.
+        // id), favorites } — null flags filter nothing. In contest mode only the contest's matches.
+        // Upcoming first by start; completed ones newest first.
         private JsonNode GetMatches(Request request)
         {
             string sport = request.Str("sport");
@@ -61,7 +61,8 @@ namespace DalleVik.Server
                 .Where(m => completed == null || (Bool(m, "completed") == true) == completed)
                 .Where(m => started == null || (Bool(m, "started") == true) == started)
                 .Where(m => favoriteTeams == null || favoriteTeams.Contains(Int(m, "hometeam_id")) || favoriteTeams.Contains(Int(m, "awayteam_id")))
-                .Where(m => terms.Count == 0 || terms.Any(t => MatchesTerm(m, t)));
+                .Where(m => terms.Count == 0 || terms.Any(t => MatchesTerm(m, t)))
+                .Where(m => InContest(m, request.ContestId));
 
             matches = completed == true ? matches.OrderByDescending(m => Date(m, "start_date")) : matches.OrderBy(m => Date(m, "start_date"));
 

@@ -86,6 +86,12 @@ namespace DalleVik.Server
                 ["get-team-matches"] = GetTeamMatches,
                 ["active-bets"] = ActiveBets,
                 ["bet"] = PlaceBet,
+                ["get-contest"] = GetContest,
+                ["upcoming-contests"] = UpcomingContests,
+                ["registered-contests"] = RegisteredContests,
+                ["contest-register"] = ContestRegister,
+                ["contest-unregister"] = ContestUnregister,
+                ["contest-prizes"] = GetContestPrizes,
             };
 
             Reset();

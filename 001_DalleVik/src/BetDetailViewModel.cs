@@ -86,5 +86,18 @@ namespace DalleVik
 		public BetDetailViewModel()
 		{
 		}
+
+		protected async override void LoadData()
+		{
+			try
+			{
+				// The page parameter is the bet's id.
+				Bet = await Bet.GetBet((int)Parameter);
+			}
+			catch (Exception exception)
+			{
+				ExceptionHandler.HandleException(exception);
+			}
+		}
     }
 }

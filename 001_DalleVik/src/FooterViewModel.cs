@@ -30,6 +30,11 @@ namespace DalleVik
         /// </summary>
         string upcomingMatchCountDown = " ";
 
+        /// <summary>
+        /// True between SubscribeMessages and UnsubscribeMessages.
+        /// </summary>
+        bool subscribed;
+
         public FooterViewModel()
         {
             try
@@ -42,11 +47,13 @@ namespace DalleVik
                 // second.
                 UpdateUpcomingMatchProperties();
 
-                // Returning true keeps the timer running for the life of the app; it is never
-                // stopped, even after the footer is unsubscribed.
+                // Returning true keeps the timer running for the life of the app; it only updates
+                // the countdown while the footer is subscribed (its page shown), so the footers
+                // of hidden and closed pages stay still.
                 Device.StartTimer(new TimeSpan(0, 0, 1), () =>
                 {
-                    UpdateUpcomingMatchProperties();
+                    if (subscribed)
+                        UpdateUpcomingMatchProperties();
                     return true;
                 });
             }
@@ -262,6 +269,7 @@ namespace DalleVik
         {
             try
             {
+                subscribed = true;
                 // Subscribe first, then send, so this footer receives its own change messages and
                 // refreshes its line count and ranking at once.
                 Messages.AccountUpdatedSubscribe(this, AccountUpdated);
@@ -280,6 +288,7 @@ namespace DalleVik
         {
             try
             {
+                subscribed = false;
                 Messages.AccountUpdatedUnsubscribe(this);
                 Messages.BetLinesChangedUnsubscribe(this);
                 Messages.ContestSwitchedUnsubscribe(this);
@@ -335,8 +344,6 @@ namespace DalleVik
 
                 // This only stores the date; the one-second timer picks it up on its next tick.
                 UpcomingMatchUpdated(null, date);
-                // The account is stored without raising a change notice for Account or
-                // AccountDisplay.
                 AccountUpdated(null, acct);
             }
             catch (Exception ex)
@@ -422,6 +429,8 @@ namespace DalleVik
             {
                 // The write goes to the static field, so every footer sees the new account.
                 FooterViewModel.account = account;
+                OnPropertyChanged(new PropertyChangedEventArgs("Account"));
+                OnPropertyChanged(new PropertyChangedEventArgs("AccountDisplay"));
             }
             catch (Exception ex)
             {
@@ -448,7 +457,9 @@ namespace DalleVik
                 // Clear the old ranking first so the previous contest's ranking is not shown while
                 // the new one loads.
                 accountRanking = null;
+                OnPropertyChanged(new PropertyChangedEventArgs("AccountRanking"));
                 accountRanking = await Leaderboard.GetRanking();
+                OnPropertyChanged(new PropertyChangedEventArgs("AccountRanking"));
             }
             catch (Exception ex)
             {

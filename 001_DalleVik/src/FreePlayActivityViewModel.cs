@@ -113,9 +113,8 @@ namespace DalleVik
             {
                 IsBusy = true;
 
-                // Only the page size is passed, so offset stays 0 and each call asks for the first
-                // five items again.
-                List<ActivityData> activitydatalist = await Activity.GetActivities(5);
+                // The next five after the items already in the list.
+                List<ActivityData> activitydatalist = await Activity.GetActivities(5, Activities.Count);
 
                 // Null (failed request) and an empty page both leave the list as is.
                 if (activitydatalist != null && activitydatalist.Count > 0)

@@ -5,7 +5,7 @@ namespace DalleVik
 	public partial class FreePlayLeaderboardPage : BaseContentPage
 	{
 		/// <summary>
-		/// Behaviour comes from BaseContentPage; the XAML declares no content.
+		/// Behaviour comes from BaseContentPage; the XAML declares the content and its view model.
 		/// </summary>
 		public FreePlayLeaderboardPage()
 		{

@@ -214,7 +214,10 @@ namespace Xamarin.Forms.Platform.Android
 
         // The navigation page's own requests: the page shown in it changes. Appearing events only
         // while no modal page covers it; the modal's pop makes its current page appear.
-        void OnPushRequested(object sender, NavigationRequestedEventArgs e) => ShowInNavigation(e.Page);
+        // A pushed page appears on a later turn of the loop, as on a phone: after the work already
+        // posted (such as the timers its views started while it was built).
+        void OnPushRequested(object sender, NavigationRequestedEventArgs e) =>
+            Looper.MainLooper.Post(() => { if (((NavigationPage)sender).CurrentPage == e.Page) ShowInNavigation(e.Page); });
 
         void OnPopRequested(object sender, NavigationRequestedEventArgs e) =>
             ShowInNavigation(((NavigationPage)sender).Pages.Where(p => p != e.Page).LastOrDefault());

@@ -92,6 +92,7 @@ namespace DalleVik.Server
             else
             {
                 Follows.Add(new JsonObject { ["account_id"] = accountId, ["follow_account_id"] = followId });
+                RecordActivity(FollowActivityType, accountId, null, "follow_account_id", followId);
             }
 
             return new JsonObject { ["following"] = follow == null };

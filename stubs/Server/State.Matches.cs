@@ -251,6 +251,7 @@ namespace DalleVik.Server
                 ["bet_id"] = betId, ["account_id"] = accountId, ["date"] = DateText(DateTime.Now), ["amount"] = amount, ["odds_value"] = odds,
                 ["payout"] = Math.Round(amount * odds, 2), ["result"] = "pending", ["contest_id"] = request.ContestId, ["lines"] = lines,
             });
+            RecordActivity(BetActivityType, accountId, request.ContestId, "bet_id", betId);
 
             string kind = lines.Count > 1 ? $"{lines.Count}-line parlay" : "bet";
             return new JsonObject { ["bet_id"] = betId, ["message"] = $"Your {kind} of {amount:0.00} at {odds:0.00} has been placed. It pays {Math.Round(amount * odds, 2):0.00} if it wins." };

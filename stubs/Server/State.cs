@@ -86,6 +86,12 @@ namespace DalleVik.Server
                 ["get-team-matches"] = GetTeamMatches,
                 ["active-bets"] = ActiveBets,
                 ["bet"] = PlaceBet,
+                ["all-bets-by-match"] = AllBetsByMatch,
+                ["get-bet"] = GetBet,
+                ["get-leaders"] = GetLeaders,
+                ["get-leaders-global"] = GetLeadersGlobal,
+                ["get-leaderboard-ranking"] = GetLeaderboardRanking,
+                ["get-activity"] = GetActivity,
             };
 
             Reset();

@@ -92,6 +92,12 @@ namespace DalleVik.Server
                 ["contest-register"] = ContestRegister,
                 ["contest-unregister"] = ContestUnregister,
                 ["contest-prizes"] = GetContestPrizes,
+                ["all-bets-by-match"] = AllBetsByMatch,
+                ["get-bet"] = GetBet,
+                ["get-leaders"] = GetLeaders,
+                ["get-leaders-global"] = GetLeadersGlobal,
+                ["get-leaderboard-ranking"] = GetLeaderboardRanking,
+                ["get-activity"] = GetActivity,
             };
 
             Reset();

@@ -30,11 +30,6 @@ namespace DalleVik
         /// </summary>
         string upcomingMatchCountDown = " ";
 
-        /// <summary>
-        /// True between SubscribeMessages and UnsubscribeMessages.
-        /// </summary>
-        bool subscribed;
-
         public FooterViewModel()
         {
             try
@@ -47,13 +42,11 @@ namespace DalleVik
                 // second.
                 UpdateUpcomingMatchProperties();
 
-                // Returning true keeps the timer running for the life of the app; it only updates
-                // the countdown while the footer is subscribed (its page shown), so the footers
-                // of hidden and closed pages stay still.
+                // Returning true keeps the timer running for the life of the app; it is never
+                // stopped, even after the footer is unsubscribed.
                 Device.StartTimer(new TimeSpan(0, 0, 1), () =>
                 {
-                    if (subscribed)
-                        UpdateUpcomingMatchProperties();
+                    UpdateUpcomingMatchProperties();
                     return true;
                 });
             }
@@ -269,7 +262,6 @@ namespace DalleVik
         {
             try
             {
-                subscribed = true;
                 // Subscribe first, then send, so this footer receives its own change messages and
                 // refreshes its line count and ranking at once.
                 Messages.AccountUpdatedSubscribe(this, AccountUpdated);
@@ -288,7 +280,6 @@ namespace DalleVik
         {
             try
             {
-                subscribed = false;
                 Messages.AccountUpdatedUnsubscribe(this);
                 Messages.BetLinesChangedUnsubscribe(this);
                 Messages.ContestSwitchedUnsubscribe(this);

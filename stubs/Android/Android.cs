@@ -54,6 +54,7 @@ namespace Android.OS
         readonly List<(DateTime Due, long Seq, Action Action, bool IsPost)> queue = new List<(DateTime, long, Action, bool)>();
         long seq;
         bool quitting;
+        bool inTimer;
         int operations;
 
         Looper()
@@ -92,7 +93,8 @@ namespace Android.OS
         {
             lock (gate)
             {
-                queue.Add((DateTime.UtcNow + (delay > TimeSpan.Zero ? delay : TimeSpan.Zero), seq++, action, delay <= TimeSpan.Zero));
+                // Work a timer tick posts (a countdown's redraw) is the timer's too: it keeps no one waiting.
+                queue.Add((DateTime.UtcNow + (delay > TimeSpan.Zero ? delay : TimeSpan.Zero), seq++, action, delay <= TimeSpan.Zero && !(inTimer && Thread.CurrentThread == this.Thread)));
                 Monitor.PulseAll(gate);
             }
         }
@@ -121,6 +123,7 @@ namespace Android.OS
                 }
                 try
                 {
+                    looper.inTimer = !next.IsPost;
                     next.Action();
                 }
                 catch (Exception e)
@@ -130,6 +133,7 @@ namespace Android.OS
                     else
                         Console.Error.WriteLine("Unhandled exception on the main thread: " + e);
                 }
+                looper.inTimer = false;
                 if (next.IsPost)
                     looper.LastPostRun = DateTime.UtcNow;
             }

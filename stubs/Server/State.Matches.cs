@@ -228,7 +228,7 @@ namespace DalleVik.Server
 
             var account = FindAccount(accountId);
             var wallet = request.ContestId == null ? account
-                : ContestEntries.OfType<JsonObject>().FirstOrDefault(e => Int(e, "contest_id") == request.ContestId && Int(e, "account_id") == accountId)
+                : FindEntry(request.ContestId, accountId)
                     ?? throw new ApiError("validation_error", "You are not registered in this contest.");
             decimal balance = Dec(wallet, "balance") ?? 0;
 

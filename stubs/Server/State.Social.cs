@@ -132,7 +132,7 @@ namespace DalleVik.Server
 
             foreach (var team in Teams.OfType<JsonObject>())
             {
-                string sportName = Str(Sports.OfType<JsonObject>().FirstOrDefault(s => Int(s, "sport_id") == Int(team, "sport_id")), "sport_name");
+                string sportName = Str(FindSport(Int(team, "sport_id") ?? 0), "sport_name");
 
                 if (sport != null && !Same(sportName, sport))
                 {

@@ -17,6 +17,7 @@ namespace DalleVik
 
         ObservableCollection<BetTicketLineGroup> groupedLines = new ObservableCollection<BetTicketLineGroup>();
         ICommand placeBetCommand;
+        string amount;
 
         #endregion
 
@@ -81,29 +82,33 @@ namespace DalleVik
         }
 
         /// <summary>
-        /// The stake, kept on the shared ticket, which is the body of the bet request.
+        /// The stake as typed; the shared ticket, which is the body of the bet request, keeps its
+        /// value, and text that is not a number (a cleared field too) stakes 0.
         /// </summary>
-        public decimal Amount
+        public string Amount
         {
             get
             {
                 try
                 {
-                    return BetTicket.Instance.Amount;
+                    return amount ?? BetTicket.Instance.Amount.ToString();
                 }
                 catch (Exception ex)
                 {
                     ExceptionHandler.HandleException(ex);
                 }
-                return 0;
+                return null;
             }
             set
             {
                 try
                 {
-                    if (BetTicket.Instance.Amount != value)
+                    if (amount != value)
                     {
-                        BetTicket.Instance.Amount = value;
+                        amount = value;
+                        decimal stake;
+                        decimal.TryParse(value, out stake);
+                        BetTicket.Instance.Amount = stake;
                         OnPropertyChanged(new PropertyChangedEventArgs("Amount"));
                     }
                 }

@@ -406,7 +406,7 @@ namespace DalleVik
                 var matches = await Match.GetMatches (searchTerms: SearchText);
 
                 // The search call does not split past from upcoming games, so the split is done
-                // here by StartDate against UTC now. A match ending exactly now falls in neither
+                // here by StartDate against UTC now. A match starting exactly now falls in neither
                 // list.
                 var filteredMatches = matches.Where (m => PastSelected == true
                                                     ? m.StartDate < DateTime.UtcNow : m.StartDate > DateTime.UtcNow);

@@ -96,7 +96,7 @@ namespace DalleVik
 
 					foreach (StoreItem si in items) {
 						// An item shows when it has no level (0) or its level id is at most the
-						// account's type id; for example, type 2 sees levels 0, 1 and 2.
+						// account's level id; for example, level 2 sees levels 0, 1 and 2.
 						if (si.AccountLevelId == 0 || si.AccountLevelId <= account.AccountLevelID) {
 							StoreItems.Add (si);
 						}
@@ -143,13 +143,12 @@ namespace DalleVik
 						await DisplayAlert ("Purchase failed", message, null, "OK");
 					} else 
 					{
-						// The account is fetched again and the price taken off here, so the
-						// balance shown is worked out on the device rather than sent by the
-						// server.
+						// The account is fetched again: its point balance is already the one
+						// after the checkout.
 						Account account = await Account.GetAccount ();
 
 						if (account != null) {
-							account.Points -= storeItem.Price;
+							account.Points = account.PointBalance;
 							// Whatever shows the account hears of the new balance.
 							Messages.AccountUpdatedSend (this, account);
 				

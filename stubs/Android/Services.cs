@@ -54,8 +54,6 @@ namespace Gcm.Client
 
         public static string GetRegistrationId(Context context) => registrationId ?? "";
 
-        public static bool IsRegistered(Context context) => registrationId != null;
-
         static Type ServiceType(Context context)
         {
             var receiver = context.GetType().Assembly.GetTypes().FirstOrDefault(t => t.GetCustomAttribute<BroadcastReceiverAttribute>() != null
@@ -78,10 +76,7 @@ namespace Gcm.Client
     {
         protected GcmServiceBase(params string[] senderIds)
         {
-            SenderIds = senderIds;
         }
-
-        public string[] SenderIds { get; }
 
         protected abstract void OnRegistered(Context context, string registrationId);
         protected abstract void OnUnRegistered(Context context, string registrationId);

@@ -41,7 +41,6 @@ namespace TextDevice
         readonly TextWriter output;
         readonly List<string> toasts = new List<string>();
         readonly List<Intent> startedActivities = new List<Intent>();
-        readonly List<Exception> crashes = new List<Exception>();
         List<(Element Element, ListView List, int Group, int Index)> targets;
         Thread uiThread;
         Looper looper;
@@ -54,10 +53,8 @@ namespace TextDevice
         }
 
         public Activity Activity { get; private set; }
-        public string PropertiesFile => Deserializer.FilePath;
         public IReadOnlyList<string> Toasts { get { lock (toasts) return toasts.ToList(); } }
         public IReadOnlyList<Intent> StartedActivities { get { lock (startedActivities) return startedActivities.ToList(); } }
-        public IReadOnlyList<Exception> Crashes { get { lock (crashes) return crashes.ToList(); } }
         /// <summary>True once the app was closed (back at the root page) or the device stopped.</summary>
         public bool IsFinished => stopped || Activity.IsFinishing;
         public Page TopPage => Invoke(() => TopPageOf(Application.Current));
@@ -191,8 +188,6 @@ namespace TextDevice
 
         void OnCrash(Exception e)
         {
-            lock (crashes)
-                crashes.Add(e);
             output?.WriteLine("(crash on the UI thread) " + e);
         }
 

@@ -73,6 +73,12 @@ namespace DalleVik.Server
 
         public TextWriter Log { get; set; }
 
+        /// <summary>
+        /// The lowest app version served (the BBF-Application-Version header); null serves every
+        /// version. A lower one is answered with version_error, on which the app opens its upgrade page.
+        /// </summary>
+        public Version MinAppVersion { get; set; }
+
         public void Stop()
         {
             if (listener.IsListening)
@@ -142,6 +148,11 @@ namespace DalleVik.Server
                 if (context.Request.HttpMethod != "POST")
                 {
                     throw new ApiError("resource_error", "Only POST is served.");
+                }
+
+                if (MinAppVersion != null && !(Version.TryParse(context.Request.Headers["BBF-Application-Version"], out var version) && version >= MinAppVersion))
+                {
+                    throw new ApiError("version_error", $"Please upgrade: this server needs version {MinAppVersion} of the app or later.");
                 }
 
                 // The bytes are kept for a multipart upload, which is not JSON.
@@ -311,6 +322,7 @@ namespace DalleVik.Server
         public static int Main(string[] args)
         {
             int port = 0;
+            Version minAppVersion = null;
 
             for (int i = 0; i < args.Length; i++)
             {
@@ -321,15 +333,20 @@ namespace DalleVik.Server
                 else if (args[i].StartsWith("--port=", StringComparison.Ordinal) && int.TryParse(args[i].Substring(7), out port))
                 {
                 }
+                else if (args[i] == "--min-app-version" && i + 1 < args.Length && Version.TryParse(args[i + 1], out minAppVersion))
+                {
+                    i++;
+                }
                 else
                 {
-                    Console.Error.WriteLine("usage: Server [--port N]   (0 or none picks a free port)");
+                    Console.Error.WriteLine("usage: Server [--port N] [--min-app-version V]   (port 0 or none picks a free port)");
                     return 2;
                 }
             }
 
             using (var host = ServerHost.Start(port, log: Console.Out))
             {
+                host.MinAppVersion = minAppVersion;
                 Console.WriteLine($"Listening on {host.BaseUrl}");
 
                 var done = new ManualResetEventSlim();

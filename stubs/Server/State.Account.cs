@@ -117,9 +117,9 @@ namespace DalleVik.Server
             return new JsonObject { ["store_items"] = new JsonArray(items.ToArray()) };
         }
 
-        // Body: { store_item_id }. Takes the price from the session's account's point_balance (its
-        // points stay: the client shows them less the price as the new balance) and records the
-        // purchase. A refusal's message says "error": that is how the client tells it from success.
+        // Body: { store_item_id }. Takes the price from the session's account's point_balance, which
+        // the client shows as the new balance, and records the purchase and its activity. A
+        // refusal's message says "error": that is how the client tells it from success.
         private JsonNode StoreCheckout(Request request)
         {
             var account = FindAccount(RequireSession(request));
@@ -146,6 +146,7 @@ namespace DalleVik.Server
             {
                 ["account_id"] = Int(account, "account_id"), ["store_item_id"] = id, ["price"] = price, ["purchase_date"] = DateText(DateTime.Now)
             });
+            RecordActivity(PurchaseActivityType, Int(account, "account_id") ?? 0, null, "store_item_id", id);
 
             return new JsonObject { ["message"] = $"You bought {name} for {price} points." };
         }

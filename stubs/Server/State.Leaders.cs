@@ -12,13 +12,24 @@ namespace DalleVik.Server
 {
     public partial class State
     {
-        // The client's ActivityType numbers of the activities recorded here.
+        // The client's ActivityType numbers of the activities kept here.
+        public const int CommentActivityType = 1;
+        public const int MessageActivityType = 4;
+        public const int TrophyActivityType = 5;
+        public const int ReloadActivityType = 6;
+        public const int PurchaseActivityType = 7;
+        public const int ReferralActivityType = 9;
         public const int FollowActivityType = 10;
+        public const int MatchStartActivityType = 11;
         public const int BetActivityType = 12;
 
         /// <summary>
-        /// { activity_id, activity_type_id (10: account_id followed follow_account_id; 12: account_id
-        /// placed bet_id), account_id, activity_date, contest_id (the bet's; null in free play) }.
+        /// { activity_id, activity_type_id, account_id, activity_date, contest_id (the bet's; null in
+        /// free play) } and by type: 1 account_id commented (comment); 4 account_id sent
+        /// account_message_id; 5 account_id won trophy_id; 6 bookie_account_id reloaded account_id
+        /// with amount; 7 account_id bought store_item_id; 9 account_id referred referral_account_id;
+        /// 10 account_id followed follow_account_id; 11 match_id, on which account_id bet, started;
+        /// 12 account_id placed bet_id.
         /// </summary>
         public JsonArray Activities => List("activities");
 
@@ -160,8 +171,8 @@ namespace DalleVik.Server
         #region Helpers for the handlers
 
         /// <summary>
-        /// Adds an activity of the type by the account, about the bet or the followed account
-        /// (key bet_id or follow_account_id).
+        /// Adds an activity of the type by the account, about what the key names (bet_id,
+        /// follow_account_id, store_item_id or referral_account_id).
         /// </summary>
         public void RecordActivity(int typeId, int accountId, int? contestId, string key, int id)
         {
@@ -171,6 +182,21 @@ namespace DalleVik.Server
                 ["activity_type_id"] = typeId, ["account_id"] = accountId, ["activity_date"] = DateText(DateTime.Now),
                 ["contest_id"] = contestId, [key] = id,
             });
+        }
+
+        // The account's id, username and photo under the names prefix_account_id, prefix_username and
+        // prefix_photo_filename.
+        private static void AccountFields(JsonObject data, string prefix, JsonObject account)
+        {
+            data[prefix + "_account_id"] = Int(account, "account_id");
+            data[prefix + "_username"] = Str(account, "username");
+            data[prefix + "_photo_filename"] = Str(account, "photo_filename");
+        }
+
+        // The first item of the list whose key holds the id.
+        private JsonObject Find(string list, string key, int? id)
+        {
+            return List(list).OfType<JsonObject>().FirstOrDefault(i => Int(i, key) == id);
         }
 
         private IEnumerable<JsonObject> ModeBets(int? contestId)
@@ -293,14 +319,70 @@ namespace DalleVik.Server
             }
             else if (typeId == FollowActivityType)
             {
-                var followed = FindAccount(Int(activity, "follow_account_id") ?? 0);
+                AccountFields(data, "follower", account);
+                AccountFields(data, "follow", FindAccount(Int(activity, "follow_account_id") ?? 0));
+            }
+            else if (typeId == CommentActivityType)
+            {
+                AccountFields(data, "commenter", account);
+                data["comment"] = Str(activity, "comment");
+            }
+            else if (typeId == MessageActivityType)
+            {
+                var message = Find("account_messages", "account_message_id", Int(activity, "account_message_id"));
 
-                data["follower_account_id"] = accountId;
-                data["follower_username"] = Str(account, "username");
-                data["follower_photo_filename"] = Str(account, "photo_filename");
-                data["follow_account_id"] = Int(followed, "account_id");
-                data["follow_username"] = Str(followed, "username");
-                data["follow_photo_filename"] = Str(followed, "photo_filename");
+                AccountFields(data, "sender", account);
+                data["account_message_id"] = Int(message, "account_message_id");
+                data["subject"] = Str(message, "subject");
+                data["message"] = Str(message, "message");
+            }
+            else if (typeId == TrophyActivityType)
+            {
+                var trophy = Find("trophies", "trophy_id", Int(activity, "trophy_id"));
+
+                AccountFields(data, "recipient", account);
+                data["trophy_id"] = Int(trophy, "trophy_id");
+                data["name"] = Str(trophy, "name");
+                data["description"] = Str(trophy, "description");
+            }
+            else if (typeId == ReloadActivityType)
+            {
+                AccountFields(data, "account", account);
+                AccountFields(data, "bookie", FindAccount(Int(activity, "bookie_account_id") ?? 0));
+                data["amount"] = Dec(activity, "amount") ?? 0;
+            }
+            else if (typeId == PurchaseActivityType)
+            {
+                var item = Find("store_items", "store_item_id", Int(activity, "store_item_id"));
+
+                AccountFields(data, "recipient", account);
+                data["store_item_id"] = Int(item, "store_item_id");
+                data["item_name"] = Str(item, "name");
+                data["item_description"] = Str(item, "description");
+                data["item_price"] = Int(item, "price") ?? 0;
+                data["item_photo_filename"] = Str(item, "image_filename");
+            }
+            else if (typeId == ReferralActivityType)
+            {
+                AccountFields(data, "referrer", account);
+                AccountFields(data, "referral", FindAccount(Int(activity, "referral_account_id") ?? 0));
+            }
+            else if (typeId == MatchStartActivityType)
+            {
+                var match = FindMatch(Int(activity, "match_id") ?? 0);
+                var away = FindTeam(Int(match, "awayteam_id") ?? 0);
+                var home = FindTeam(Int(match, "hometeam_id") ?? 0);
+
+                // The account's stake on the match.
+                data["amount"] = ModeBets(contestId).Where(b => Int(b, "account_id") == accountId && BetLines(b).Any(l => Int(l, "match_id") == Int(match, "match_id")))
+                    .Sum(b => Dec(b, "amount") ?? 0);
+                data["show_pregame_bets"] = Bool(account, "show_pregame_bets") ?? false;
+                data["awayteam_location"] = Str(away, "location");
+                data["awayteam_name"] = Str(away, "name");
+                data["hometeam_location"] = Str(home, "location");
+                data["hometeam_name"] = Str(home, "name");
+                data["match_id"] = Int(match, "match_id");
+                data["sport_name"] = Str(FindSport(Int(match, "sport_id") ?? 0), "sport_name");
             }
 
             return new JsonObject

@@ -326,6 +326,11 @@ namespace DalleVik.Server
             {
                 account["referrer_account_id"] = Int(referrerAccount, "account_id");
                 account["referrer_account_username"] = Str(referrerAccount, "username");
+
+                if (create)
+                {
+                    RecordActivity(ReferralActivityType, Int(referrerAccount, "account_id") ?? 0, null, "referral_account_id", Int(account, "account_id") ?? 0);
+                }
             }
 
             var fields = new Dictionary<string, string>

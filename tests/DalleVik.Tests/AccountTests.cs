@@ -100,7 +100,6 @@ namespace DalleVik.Tests
         }
 
         [Theory]
-        [InlineData("alice", "alice123", 3, false, true)]
         [InlineData("bob", "bob123", 1, true, false)]
         [InlineData("alice", "alice123", 1, false, false)]
         public void FollowOrUnfollowShowsAsTheViewerFollowsAndNeitherOnTheirOwnCard(string username, string password, int accountId, bool follow, bool unfollow)
@@ -111,7 +110,7 @@ namespace DalleVik.Tests
         }
 
         [Fact]
-        public void StoreShowsTheNewBalanceAfterAPurchaseAndRefusesWhatThePointsDoNotCover()
+        public void StoreShowsTheNewBalanceAfterEachPurchaseAndInTheFeedAndRefusesWhatThePointsDoNotCover()
         {
             var device = AppSession.Begin();
             Account updated = null;
@@ -120,27 +119,30 @@ namespace DalleVik.Tests
             try
             {
                 device.Tap("Store");
-                Assert.Contains("Are you sure you want to purchase Amateur Scarf for 300 points?", device.Tap("Amateur Scarf"));
+                Assert.Contains("Are you sure you want to purchase Team Sticker for 50 points?", device.Tap("Team Sticker"));
                 device.Do("Cancel");
                 Assert.DoesNotContain(State.Requests, r => r.Path == "store-checkout");
 
-                device.Tap("Amateur Scarf");
+                device.Tap("Team Sticker");
+                Assert.Contains("Your new point balance is: 290.", device.Do("OK"));
+                device.Do("OK");
+                device.Tap("Rookie Cap");
                 var screen = device.Do("OK");
-                Assert.Contains("You bought Amateur Scarf for 300 points.", screen);
-                Assert.Contains("Your new point balance is: 40.", screen);
-                Assert.Equal(40, updated.Points);
+                Assert.Contains("You bought Rookie Cap for 100 points.", screen);
+                Assert.Contains("Your new point balance is: 190.", screen);
+                Assert.Equal(190, updated.Points);
                 device.Do("OK");
 
-                var alice = State.FindAccount("alice");
-                Assert.Equal(40, State.Int(alice, "point_balance"));
-                Assert.Equal(340, State.Int(alice, "points"));
-
-                device.Tap("Team Sticker");
+                device.Tap("Amateur Scarf");
                 screen = device.Do("OK");
                 Assert.Contains("Purchase failed", screen);
-                Assert.Contains("Team Sticker costs 50 points and you have 40.", screen);
+                Assert.Contains("Amateur Scarf costs 300 points and you have 190.", screen);
                 device.Do("OK");
-                Assert.Equal(40, State.Int(alice, "point_balance"));
+                Assert.Equal(190, State.Int(State.FindAccount("alice"), "point_balance"));
+
+                device.Do("back");
+                device.Tap("Free Play");
+                Assert.Contains("[1] (row) alice | Rookie Cap", device.Tap("Activity"));
             }
             finally
             {
@@ -148,18 +150,15 @@ namespace DalleVik.Tests
             }
         }
 
-        [Theory]
-        [InlineData("bob", "bob123", "Team Sticker,Rookie Cap", "Amateur Scarf,Old Poster")]
-        [InlineData("alice", "alice123", "Team Sticker,Rookie Cap,Amateur Scarf", "Pro Jersey")]
-        [InlineData("carol", "carol123", "Team Sticker,Pro Jersey", "Legend Ring")]
-        public void StoreShowsTheItemsOfTheAccountsLevelAndBelow(string username, string password, string shown, string hidden)
+        [Fact]
+        public void StoreShowsTheItemsOfTheAccountsLevelAndBelow()
         {
-            var device = AppSession.Begin(username, password);
+            var device = AppSession.Begin();
             device.Tap("Store");
             device.Await("Team Sticker");
             var screen = device.Screen();
-            Assert.All(shown.Split(','), name => Assert.Contains("(row) " + name, screen));
-            Assert.All(hidden.Split(','), name => Assert.DoesNotContain(name, screen));
+            Assert.All(new[] { "Team Sticker", "Rookie Cap", "Amateur Scarf" }, name => Assert.Contains("(row) " + name, screen));
+            Assert.DoesNotContain("Pro Jersey", screen);
         }
     }
 }

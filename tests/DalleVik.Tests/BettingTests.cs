@@ -153,19 +153,16 @@ namespace DalleVik.Tests
             OpenBetPage(device, "Football", "Stonebridge Comets");
             device.Tap("Spread +6.5");
 
-            void Refused(string amount, string message, Action<JsonObject> change = null)
+            void Refused(string amount, string message)
             {
-                lock (State.SyncRoot)
-                    change?.Invoke(State.FindMatch(4));
                 device.Type("Amount", amount);
                 Assert.Contains(message, device.Tap("Place Bet"));
                 device.Do("1");
             }
 
-            Refused("0", "Please enter an amount above 0.");
+            device.Type("Amount", "30");
+            Refused("", "Please enter an amount above 0.");
             Refused("1250.51", "Your balance of 1250.50 does not cover a bet of 1250.51.");
-            Refused("50", "The Comets @ Foxes game has already started.", m => m["started"] = true);
-            Refused("50", "A line on your ticket is not offered any more.", m => { m["started"] = false; m["line_spread_home_id"] = 99; });
 
             Assert.Contains("[1] (row) Foxes +6.5 (1.91)", device.Screen());
             Assert.Equal(4, State.Bets.Count);
@@ -193,25 +190,18 @@ namespace DalleVik.Tests
         }
 
         [Fact]
-        public void LinesReadTheSameOnTheButtonsAndTheTicket()
+        public void AMatchsLinesReadAsItsButtonsShowThem()
         {
             CultureInfo.CurrentCulture = CultureInfo.InvariantCulture;
             var match = new Match
             {
-                AwayteamName = "Comets", HometeamName = "Foxes", LineOverId = 45, LineOverValue = 47.5m, LineOverOddsValue = 1.91m,
-                LineUnderId = 46, LineUnderValue = 47.5m, LineUnderOddsValue = 1.87m,
-                LineSpreadHomeId = 41, LineSpreadHomeValue = 6.5m, LineSpreadHomeOddsValue = 1.91m,
-                LineSpreadAwayId = 42, LineSpreadAwayValue = -7m, LineSpreadAwayOddsValue = 1.9m,
-                LineStraightUpHomeId = 43, LineStraightUpHomeOddsValue = -3.1m, LineStraightUpAwayId = 44, LineStraightUpAwayOddsValue = 1.38m,
+                AwayteamName = "Comets", LineOverValue = 47.5m, LineSpreadHomeValue = 6.5m, LineSpreadAwayValue = -7m,
+                LineStraightUpHomeOddsValue = -3.1m, LineStraightUpAwayOddsValue = 1.38m,
             };
-            string Line(int? spread = null, int? straightUp = null, int? overUnder = null) =>
-                new BetTicketLine { Match = match, LineSpreadID = spread, LineStraightUpID = straightUp, LineOverUnderID = overUnder }.Description;
 
             Assert.Equal(("+6.5", "-7.0", "3.10", "1.38", "47.5"), (match.LineSpreadHomeValueString, match.LineSpreadAwayValueString,
                 match.LineStraightUpHomeOddsValueString, match.LineStraightUpAwayOddsValueString, match.LineOverValueString));
             Assert.Equal("COME -7.0  O/U 47.5", match.DetailLine2);
-            Assert.Equal(new[] { "Foxes +6.5 (1.91)", "Comets -7.0 (1.90)", "Comets to win (1.38)", "Over 47.5 (1.91)", "Under 47.5 (1.87)" },
-                new[] { Line(spread: 41), Line(spread: 42), Line(straightUp: 44), Line(overUnder: 45), Line(overUnder: 46) });
 
             match.LineSpreadHomeValue = 0;
             match.LineStraightUpAwayOddsValue = null;

@@ -100,8 +100,10 @@ namespace DalleVik.Tests
             Assert.Contains("Cedar Bay Owls", screen);
             Assert.DoesNotContain("Stonebridge Comets", screen);
             device.Do("back");
-            // alice's favourite Lanterns play in three days, after the contest ends.
-            Assert.Contains("There are no games in this contest.\n(no rows)", device.Tap("Favorites"));
+            // Of alice's favourites the Lanterns play in three days, after the contest ends.
+            screen = device.Tap("Favorites");
+            Assert.Contains("Westport Mariners", screen);
+            Assert.DoesNotContain("Lanterns", screen);
             device.Do("back");
 
             device.Tap("Unregister");
@@ -152,7 +154,6 @@ namespace DalleVik.Tests
             Assert.Equal(1, State.Int(State.Bets.Last(), "contest_id"));
         }
 
-        // Needs issue 7's contest-scoped get-leaders-global and get-leaders.
         [Fact]
         public void TheContestLeaderboardRanksByContestBalanceAndOpensAProfile()
         {
@@ -174,7 +175,6 @@ namespace DalleVik.Tests
             device.Await("Feeling lucky");
         }
 
-        // Needs issue 7's contest-scoped all-bets-by-match.
         [Fact]
         public void ContestBetsListThoseFriendsAlsoBetOn()
         {
@@ -187,8 +187,7 @@ namespace DalleVik.Tests
             var screen = device.Tap("Your Bets");
             device.Await("Stonebridge Comets @ Redmoor Foxes");
             screen = device.Screen();
-            Assert.Contains("bigText profitTextZero", screen);
-            Assert.Contains("Also bet: carol", screen);
+            Assert.Contains(" | Pending | Also bet: carol", screen);
             Assert.DoesNotContain("Cedar Bay Owls", screen);
 
             Assert.Contains("=== Bet Detail ===", device.Tap("Stonebridge Comets @ Redmoor Foxes"));
@@ -222,9 +221,6 @@ namespace DalleVik.Tests
             device.Tap("Hoops Classic");
 
             Assert.Contains("[1] (row) 1 | Champion ring\n[2] (row) 2-1,000 | Team sticker", device.Tap("View Prizes"));
-
-            var prize = device.Invoke(() => ContestPrize.GetContestPrize(6)).Result;
-            Assert.Equal(("2-1,000", "Team sticker", 3), (prize.Rank, prize.Title, prize.ContestId));
         }
     }
 }

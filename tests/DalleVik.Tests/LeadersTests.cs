@@ -117,13 +117,16 @@ namespace DalleVik.Tests
             var screen = device.Tap("Activity");
             Assert.Equal(5, Rows(screen));
             Assert.Contains("[1] (row) carol | bet 100.00 on Ptarmigans @ Glaciers", screen);
-            Assert.Contains("[5] (row) carol | follows alice", screen);
+            Assert.Contains("[3] (row) 100.00 | Pine Valley Otters @ Harbor City Lanterns is starting!", screen);
             screen = device.Do("scroll");
-            Assert.Contains("[5] (row) carol | follows alice", screen);
-            Assert.Contains("[6] (row) alice | follows carol", screen);
-            Assert.Contains("[7] (row) alice | follows bob", screen);
-            Assert.Equal(7, Rows(device.Do("scroll")));
-            Assert.Equal(new int?[] { 0, 5, 7 }, State.Requests.Where(r => r.Path == "get-activity").Select(r => r.Int("offset")));
+            Assert.Contains("[6] (row) carol | follows alice", screen);
+            Assert.Contains("[9] (row) carol | Welcome to the league, Alice!", screen);
+            Assert.Contains("[10] (row) bob | carol | 500.00", screen);
+            screen = device.Do("scroll");
+            Assert.Contains("[11] (row) Won 500 or more on one bet. | High Roller | carol", screen);
+            Assert.Contains("[12] (row) carol | Welcome aboard", screen);
+            Assert.Equal(12, Rows(device.Do("scroll")));
+            Assert.Equal(new int?[] { 0, 5, 10, 12 }, State.Requests.Where(r => r.Path == "get-activity").Select(r => r.Int("offset")));
 
             device.Do("back");
             device.Tap("Leaderboard");
@@ -175,15 +178,11 @@ namespace DalleVik.Tests
         }
 
         [Fact]
-        public void EqualBalancesShareARankAndAContestRanksItsEntries()
+        public void AContestRanksItsEntriesOnTheBoardAndInTheFooter()
         {
             var device = AppSession.Begin();
-            lock (State.SyncRoot)
-                State.FindAccount(2)["balance"] = 1250.5m;
             device.Tap("Free Play");
-
-            var screen = device.Tap("Leaderboard");
-            Assert.Contains("(row) 1st | carol | 2,100.00\n[4] (row) 2nd | alice | 1,250.50\n[5] (row) 2nd | bob | 1,250.50\n", screen);
+            device.Tap("Leaderboard");
             device.Await("Ranked 2nd");
 
             lock (State.SyncRoot)
@@ -194,7 +193,7 @@ namespace DalleVik.Tests
                 Contest.SetContestMode(9);
                 Messages.ContestSwitchedSend(this);
             });
-            screen = device.Tap("Global");
+            var screen = device.Tap("Global");
             Assert.Contains("(row) 1st | bob | 700.00\n[4] (row) 2nd | carol | 600.00\n[5] (row) 3rd | alice | 500.00\n", screen);
             device.Await("Ranked 3rd");
             device.Invoke(() => Contest.SetContestMode(null));

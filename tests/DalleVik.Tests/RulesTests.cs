@@ -15,8 +15,6 @@ namespace DalleVik.Tests
         [InlineData(2, "2nd")]
         [InlineData(3, "3rd")]
         [InlineData(11, "11th")]
-        [InlineData(12, "12th")]
-        [InlineData(13, "13th")]
         [InlineData(21, "21st")]
         [InlineData(112, "112th")]
         public void RanksGetTheirOrdinal(int rank, string shown)

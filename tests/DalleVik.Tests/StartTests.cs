@@ -30,6 +30,22 @@ namespace DalleVik.Tests
         }
 
         [Fact]
+        public void AServerThatNeedsANewerAppOpensTheUpgradePage()
+        {
+            AppSession.Server.MinAppVersion = new Version(2, 0);
+            try
+            {
+                var device = AppSession.Restart("alice", "alice123");
+                device.Await("=== Upgrade");
+                Assert.Contains("Head to the Play Store to get the new version.", device.Screen());
+            }
+            finally
+            {
+                AppSession.Server.MinAppVersion = null;
+            }
+        }
+
+        [Fact]
         public void HomeButtonsOpenTheirPagesAndAnErrorReturnsHome()
         {
             var device = AppSession.Begin();

@@ -55,7 +55,7 @@ namespace DalleVik.Server
 
             foreach (var won in List("account_trophies").OfType<JsonObject>().Where(t => Int(t, "account_id") == id))
             {
-                var trophy = List("trophies").OfType<JsonObject>().FirstOrDefault(t => Int(t, "trophy_id") == Int(won, "trophy_id"));
+                var trophy = Find("trophies", "trophy_id", Int(won, "trophy_id"));
 
                 if (trophy != null)
                 {

@@ -62,9 +62,8 @@ namespace DalleVik
 
                 if (accountID.HasValue)
                 {
-                    // The lookup above used the caller's strict and authenticate values. This
-                    // second request always uses GetAccount's defaults of true and true.
-                    var account = await GetAccount(accountID);
+                    // The second request uses the caller's strict and authenticate values too.
+                    var account = await GetAccount(accountID, strict, authenticate);
                     return account;
                 }
                 else
@@ -161,8 +160,11 @@ namespace DalleVik
             };
 
             var result = await Web.Instance.RequestDataAsync("save-account", parameters, strict: true, login: true);
-            // The caller receives the server's message text to show. The account object is not
-            // updated from the response.
+            // The caller receives the server's message text to show, or the request's error. The
+            // account object is not updated from the response.
+            if (result.Exception != null)
+                throw result.Exception;
+
             var message = result.Data["message"].ToString();
 
             return message;

@@ -90,9 +90,9 @@ namespace DalleVik
         public string Message {
             get { return message; }
             set {
-                // The comparison ignores case, so changing "Hello" to "HELLO" keeps the old text
-                // and raises no change. The other string properties follow the same rule.
-                if (string.Equals(message, value, StringComparison.OrdinalIgnoreCase))
+                // The comparison is case-sensitive, so changing "Hello" to "HELLO" stores the new
+                // text and raises a change. The other string properties follow the same rule.
+                if (string.Equals(message, value, StringComparison.Ordinal))
                     return;
                 
                 message = value;
@@ -140,7 +140,7 @@ namespace DalleVik
         public string SenderMood {
             get { return senderMood; }
             set {
-                if (string.Equals(senderMood, value, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(senderMood, value, StringComparison.Ordinal))
                     return;
                 
                 senderMood = value;
@@ -156,7 +156,7 @@ namespace DalleVik
         public string SenderPhotoFilename {
             get { return senderPhotoFilename; }
             set {
-                if (string.Equals(senderPhotoFilename, value, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(senderPhotoFilename, value, StringComparison.Ordinal))
                     return;
                 
                 senderPhotoFilename = value;
@@ -175,7 +175,7 @@ namespace DalleVik
         public string SenderUsername {
             get { return senderUsername; }
             set {
-                if (string.Equals(senderUsername, value, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(senderUsername, value, StringComparison.Ordinal))
                     return;
 
                 senderUsername = value;
@@ -191,7 +191,7 @@ namespace DalleVik
         public string Subject {
             get { return subject; }
             set {
-                if (string.Equals(subject, value, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(subject, value, StringComparison.Ordinal))
                     return;
                 
                 subject = value;
@@ -223,7 +223,7 @@ namespace DalleVik
         public string Url {
             get { return url; }
             set {
-                if (string.Equals(url, value, StringComparison.OrdinalIgnoreCase))
+                if (string.Equals(url, value, StringComparison.Ordinal))
                     return;
                 
                 url = value;

@@ -162,7 +162,7 @@ namespace DalleVik
 				}
 				else
 				{
-                    news = await AccountMessage.GetAccountMessages(Constants.NumberOfAccountMessages, 0, SearchText);
+                    news = await AccountMessage.GetAccountMessages(Constants.NumberOfAccountMessages, AccountMessages.Count, SearchText);
 				}
 
 				// New results go into a copy of the current list, and the copy is then assigned.

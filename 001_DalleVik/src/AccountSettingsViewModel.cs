@@ -470,7 +470,7 @@ namespace DalleVik
 				{
 					var stream = file.GetStream();
 
-					var reader = new BinaryReader(stream);
+					using var reader = new BinaryReader(stream);
 
 					// The whole image is read into memory in one call; the cast to int limits this
 					// to files under 2 GB.
@@ -502,7 +502,7 @@ namespace DalleVik
 				{
 					var stream = file.GetStream();
 
-					var reader = new BinaryReader(stream);
+					using var reader = new BinaryReader(stream);
 
 					var img = reader.ReadBytes((int)stream.Length);
 

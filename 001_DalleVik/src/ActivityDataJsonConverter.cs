@@ -7,11 +7,11 @@ namespace DalleVik
 {
 	/// <summary>
 	/// Fields common to every feed entry. The converter picks the concrete subclass from
-	/// activity_type_id.
+	/// activity_type_id; a type without one is read as this class.
 	/// </summary>
-	public abstract class ActivityData
+	public class ActivityData
 	{
-		protected ActivityData ()
+		public ActivityData ()
 		{
 		}
 

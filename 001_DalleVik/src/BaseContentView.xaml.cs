@@ -17,8 +17,12 @@ namespace DalleVik
 						vm.LoadDataCommand.Execute(null);
 					}
 
-					(NavigationPage.CurrentPage as BaseContentPage).Appearing += parentAppearing;
-					(NavigationPage.CurrentPage as BaseContentPage).Disappearing += parentDisappearing;
+					// The page that holds this view, which a modal page is not the navigation page's.
+					Element page = Parent;
+					while (page != null && !(page is Page))
+						page = page.Parent;
+					(page as Page).Appearing += parentAppearing;
+					(page as Page).Disappearing += parentDisappearing;
 
 					return false;
 				});

@@ -78,7 +78,7 @@ namespace DalleVik
 		}
 
 		private bool isBusy;
-		private bool isNotBusy;
+		private bool isNotBusy = true;
 		public bool IsBusy
 		{
 			get
@@ -441,10 +441,9 @@ namespace DalleVik
 	    {
 	        try
 	        {
-                // Closing the modal is not awaited, so PopAsync starts while the modal is still
-                // being dismissed. PopAsync acts on the NavigationPage's own stack, never on the
-                // modal stack.
-                if (this.NavigationPage.Navigation.ModalStack.Any()) this.PopModal();  // Optionally close any modal windows first as list is meant to be flat not hierarchal.
+                // The modal is closed first, then PopAsync acts on the NavigationPage's own stack,
+                // never on the modal stack.
+                if (this.NavigationPage.Navigation.ModalStack.Any()) await this.NavigationPage.Navigation.PopModalAsync();  // Optionally close any modal windows first as list is meant to be flat not hierarchal.
 
                 await this.NavigationPage.Navigation.PopAsync(false);  // Return to the List after viewing details.
             }
@@ -498,9 +497,9 @@ namespace DalleVik
             {
                 // Get compatible page tyoe that works in Xamarin and Windows.
                 Page page = this.NavigationPage;
-                // When any modal is open the sheet is shown on the first page of the modal stack
+                // When any modal is open the sheet is shown on the top page of the modal stack
                 // rather than the NavigationPage, so it is not drawn behind the modal.
-                if (this.NavigationPage.Navigation.ModalStack.Any()) page = this.NavigationPage.Navigation.ModalStack.First();
+                if (this.NavigationPage.Navigation.ModalStack.Any()) page = this.NavigationPage.Navigation.ModalStack.Last();
 
                 return await page.DisplayActionSheet(title, cancel, destruction, buttons);
             }

@@ -94,7 +94,7 @@ namespace DalleVik
 		}
 
 		/// <summary>
-		/// Loads by the account ID the page was opened with. IsBusy stays true if a request throws.
+		/// Loads by the account ID the page was opened with; a failed request also clears IsBusy.
 		/// </summary>
 		protected override async void LoadData()
 		{
@@ -103,7 +103,7 @@ namespace DalleVik
 				Account = await Account.GetAccount((int)Parameter);
 				Trophies = await Account.GetTrophies(account.AccountID);
 				IsBusy = false;
-			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
+			} catch (Exception ex) { IsBusy = false; ExceptionHandler.HandleException (ex); }
 		}
 
 		async void loadAccount (int accountID)

@@ -157,10 +157,8 @@ namespace DalleVik
 				FollowVisible = Web.Instance.Username != Account.Username && !Account.Following;
 				UnfollowVisible = Web.Instance.Username != Account.Username && Account.Following;
 
-				// IsBusy is reset only on success. If the call throws, it stays true after the
-				// handler runs.
 				IsBusy = false;
-			} catch (Exception ex) { ExceptionHandler.HandleException (ex); }
+			} catch (Exception ex) { IsBusy = false; ExceptionHandler.HandleException (ex); }
 		}
 	}
 }

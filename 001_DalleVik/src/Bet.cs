@@ -151,9 +151,10 @@ namespace DalleVik
         {
             var result = await Web.Instance.RequestDataAsync("bet", betTicket, true, true);
 
-            // The shared ticket is cleared whatever the result, so a failed placement still drops
-            // the player's picks.
-            BetTicket.Instance.Lines.Clear();
+            // The shared ticket is cleared once the bet is placed; a failed placement keeps the
+            // player's picks.
+            if (result.Exception == null)
+                BetTicket.Instance.Lines.Clear();
 
             return result;
         }

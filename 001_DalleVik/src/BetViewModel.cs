@@ -350,10 +350,8 @@ namespace DalleVik
                 {
                     int? matchAlertID = await account.GetMyMatchAlert(Match.MatchId);
 
-                    // This only ever turns the flag on. A loaded view model that had it on keeps
-                    // it on even if no alert is found now.
-                    if (matchAlertID != null && matchAlertID.HasValue)
-                        MatchAlertActive = true;
+                    // On when an alert is found, off when none is.
+                    MatchAlertActive = matchAlertID.HasValue;
                 }
 
                 #endregion
@@ -421,8 +419,7 @@ namespace DalleVik
         {
             try
             {
-                // If ToggleMatchAlert throws, the catch runs before IsBusy is reset, so the busy
-                // state stays set.
+                // If ToggleMatchAlert throws, the catch resets IsBusy too.
                 IsBusy = true;
 
                 await Match.ToggleMatchAlert();
@@ -431,6 +428,7 @@ namespace DalleVik
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 ExceptionHandler.HandleException(ex);
             }
         }

@@ -95,7 +95,9 @@ namespace DalleVik
                         OnPropertyChanged (new PropertyChangedEventArgs ("PastSelected"));
 
                         // Switching between past and upcoming changes the request arguments, so
-                        // the visible groups are rebuilt instead of appended to.
+                        // the visible groups are rebuilt instead of appended to, and the cached
+                        // matches, of the other kind now, are dropped even during a search.
+                        allLoadedMatches.Clear ();
                         ReloadData ();
                     }
                 }

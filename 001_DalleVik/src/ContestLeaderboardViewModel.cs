@@ -156,13 +156,12 @@ namespace DalleVik
                 try
                 {
                     IsBusy = true;
-                    // This call is not awaited, so the finally block below clears IsBusy before
-                    // the request finishes; loadGlobalLeaderboard sets it again itself.
+                    // This call is not awaited; loadGlobalLeaderboard clears IsBusy itself once
+                    // the request finishes.
                     loadGlobalLeaderboard ();
                 }
                 finally
                 {
-                    IsBusy = false;
                     IsRefreshing = false;
                 }
             }
@@ -176,7 +175,7 @@ namespace DalleVik
 
         /// <summary>
         /// Marks the view as not global before the fetch, so the toggle state flips even if the
-        /// request fails. IsBusy stays set when an exception is caught here.
+        /// request fails. The rows are shown only if the friends board is still the one chosen.
         /// </summary>
         private async void loadFriendsLeaderboard ()
         {
@@ -184,11 +183,14 @@ namespace DalleVik
             {
                 IsBusy = true;
                 IsGlobalLeaderboard = false;
-                LeaderboardItems = await Leaderboard.GetFriendsLeaderboard ();
+                var items = await Leaderboard.GetFriendsLeaderboard ();
+                if (!IsGlobalLeaderboard)
+                    LeaderboardItems = items;
                 IsBusy = false;
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 ExceptionHandler.HandleException (e);
             }
         }
@@ -202,11 +204,14 @@ namespace DalleVik
             {
                 IsBusy = true;
                 IsGlobalLeaderboard = true;
-                LeaderboardItems = await Leaderboard.GetGlobalLeaderboard ();
+                var items = await Leaderboard.GetGlobalLeaderboard ();
+                if (IsGlobalLeaderboard)
+                    LeaderboardItems = items;
                 IsBusy = false;
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 ExceptionHandler.HandleException (e);
             }
         }

@@ -140,9 +140,14 @@ namespace DalleVik
 
 						if (confirm)
 						{
-							// A null message here means the request failed, yet the page is still
-							// popped and the result dialog is still shown.
+							// A null message here means the request failed; the page then stays.
 							var message = await DalleVik.Contest.Register(this.Contest.ContestId);
+
+							if (message == null)
+							{
+								await this.ShowErrorMessage("Registration Failed", "The registration could not be completed.");
+								return;
+							}
 
 							// Popping first makes CurrentPage the previous page, which is then
 							// reloaded so it reflects the new registration. The cast assumes that

@@ -90,6 +90,9 @@ namespace DalleVik
             {
                 List<BetActivity> allBets = await BetActivity.GetAllBets ();
 
+                // The request has no pages, so the list is filled afresh each time.
+                Bets.Clear ();
+
                 // Only bets with at least one friend participant are shown. Results are styled
                 // before a bet is added to Bets, so each row binds with its class already set.
                 var filteredBets = allBets.Where (bet => bet.BetFriendParticipants.Count > 0).ToList ();
@@ -140,8 +143,8 @@ namespace DalleVik
         {
             try
             {
-                // LoadData appends to Bets, so a reload needs an empty collection first to avoid
-                // duplicates.
+                // An empty collection is swapped in first, so the old bets are gone while the
+                // reload runs.
                 Bets = new ObservableCollection<BetActivity> ();
 
                 LoadData ();

@@ -120,13 +120,20 @@ namespace DalleVik
 					var favorite = value;
 					if (favorite != null)
 					{   
-						// The server toggle is started without being awaited, and the local flag
-						// flips straight away, so the two can disagree if the call fails.
-						Task.Run(() =>
-						{                        
-							return Favorite.ToggleFavorite(favorite.TeamId);
+						// The local flag flips once the server has toggled the team; a failed call
+						// leaves it as it was.
+						Device.BeginInvokeOnMainThread(async () =>
+						{
+							try
+							{
+								await Favorite.ToggleFavorite(favorite.TeamId);
+								favorite.IsFavorite = !favorite.IsFavorite;
+							}
+							catch (Exception e)
+							{
+								ExceptionHandler.HandleException(e);
+							}
 						});
-						favorite.IsFavorite = !favorite.IsFavorite;
 					}
 				}
 				catch (Exception e)
@@ -279,7 +286,7 @@ namespace DalleVik
 			}
 			catch (Exception e)
 			{
-				// If GetFavorites throws, IsBusy stays true because the reset above is skipped.
+				IsBusy = false;
 				ExceptionHandler.HandleException(e);
 			}
 		}

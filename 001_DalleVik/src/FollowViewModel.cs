@@ -270,8 +270,9 @@ namespace DalleVik
 		{
 			try
 			{
-				// Skips loading while busy; LoadData itself never sets IsBusy in the shown code.
-				if (IsBusy)
+				// Skips loading while busy; LoadData itself never sets IsBusy in the shown code. A
+				// search has no further pages.
+				if (IsBusy || !string.IsNullOrWhiteSpace(SearchText))
 					return;
 
 				LoadingMessage = "Fetching more data...";

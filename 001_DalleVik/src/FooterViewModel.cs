@@ -30,6 +30,8 @@ namespace DalleVik
         /// </summary>
         string upcomingMatchCountDown = " ";
 
+        int timerGeneration;
+
         public FooterViewModel()
         {
             try
@@ -41,14 +43,6 @@ namespace DalleVik
                 // Fill the countdown once now, because the timer's first tick comes only after one
                 // second.
                 UpdateUpcomingMatchProperties();
-
-                // Returning true keeps the timer running for the life of the app; it is never
-                // stopped, even after the footer is unsubscribed.
-                Device.StartTimer(new TimeSpan(0, 0, 1), () =>
-                {
-                    UpdateUpcomingMatchProperties();
-                    return true;
-                });
             }
             catch (Exception ex)
             {
@@ -269,6 +263,15 @@ namespace DalleVik
                 Messages.ContestSwitchedSubscribe(this, ContestSwitched);
                 Messages.BetLinesChangedSend(this);
                 Messages.ContestSwitchedSend(this);
+
+                // The countdown ticks each second while this footer is shown; a later
+                // UnsubscribeMessages or SubscribeMessages ends this timer.
+                int generation = ++timerGeneration;
+                Device.StartTimer(new TimeSpan(0, 0, 1), () =>
+                {
+                    UpdateUpcomingMatchProperties();
+                    return generation == timerGeneration;
+                });
             }
             catch (Exception ex)
             {
@@ -283,6 +286,7 @@ namespace DalleVik
                 Messages.AccountUpdatedUnsubscribe(this);
                 Messages.BetLinesChangedUnsubscribe(this);
                 Messages.ContestSwitchedUnsubscribe(this);
+                timerGeneration++;
             }
             catch (Exception ex)
             {
@@ -306,8 +310,9 @@ namespace DalleVik
 
                     // Days are only shown once a full day is left. For a gap of 1 day 2:03:04 this
                     // shows "01.02:03:04"; for 2:03:04 it shows "02:03:04". A date already past
-                    // gives a negative gap, which this custom TimeSpan format prints without a
-                    // sign.
+                    // shows 00:00:00 until a new date is loaded.
+                    if (ts < TimeSpan.Zero)
+                        ts = TimeSpan.Zero;
                     if (ts.Days > 0)
                     {
                         this.UpcomingMatchCountDown = string.Format("{0:dd\\.hh\\:mm\\:ss} Until The Next Game!", ts);

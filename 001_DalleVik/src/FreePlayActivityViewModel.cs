@@ -113,23 +113,25 @@ namespace DalleVik
             {
                 IsBusy = true;
 
-                // The next five after the items already in the list.
-                List<ActivityData> activitydatalist = await Activity.GetActivities(5, Activities.Count);
+                // The next five after the items already in the list. The page goes into the list
+                // it was asked for, not into one a reload has put in its place meanwhile.
+                var activities = Activities;
+                List<ActivityData> activitydatalist = await Activity.GetActivities(5, activities.Count);
 
                 // Null (failed request) and an empty page both leave the list as is.
                 if (activitydatalist != null && activitydatalist.Count > 0)
                 {
-                    activitydatalist.ForEach(z => Activities.Add(z));
+                    activitydatalist.ForEach(z => activities.Add(z));
 
                     activitydatalist.Clear();
                 }
 
-                // IsBusy is cleared only on success. If the request throws, it stays true and
-                // LoadMoreData then returns early.
+                // IsBusy is cleared on success and when the request throws.
                 IsBusy = false;
             }
             catch (Exception ex)
             {
+                IsBusy = false;
                 ExceptionHandler.HandleException(ex);
             }
         }

@@ -87,6 +87,8 @@ namespace DalleVik
                         pastSelected = value;
                         OnPropertyChanged(new PropertyChangedEventArgs("PastSelected"));
                         OnPropertyChanged(new PropertyChangedEventArgs("PastSelected"));
+                        // The cached games are of the other kind now, search or not.
+                        allLoadedMatches.Clear();
                         ReloadData();
                     }
                 }
@@ -259,19 +261,18 @@ namespace DalleVik
                 if (SearchText == null || SearchText == string.Empty)
                 {
                     var tempList = new List<Match>();
-                    // Always asks for the first page of 20. Calling it again for more data fetches
-                    // the same page and appends it again.
+                    // Asks for the 20 after the matches already loaded, so calling it again for
+                    // more data fetches the next page.
                     var matches = await Match.GetMatches(
                         args.Sport ?? "soccer",
                         favorites: args.Favorites,
                         completed: PastSelected,
                         limit: 20,
-                        offset: 0);
+                        offset: allLoadedMatches.Count);
                     if (matches != null)
                         tempList.AddRange(matches);
 
-                    // The new results are both cached and grouped, so an earlier cache is kept and
-                    // can hold duplicates after reloads.
+                    // The new results are both cached and grouped; a reload empties the cache first.
                     allLoadedMatches.AddRange(tempList);
                     AddMatchesToGroup(tempList);
                 }
@@ -301,7 +302,7 @@ namespace DalleVik
             try
             {
                 // The groups are replaced before fetching, so results from a different filter
-                // never mix with the old groups in view.
+                // never mix with the old groups in view; a load empties the cache too.
                 this.GroupedMatches = new ObservableCollection<MatchGroup>();
 
                 if (!string.IsNullOrWhiteSpace(SearchText))
@@ -310,6 +311,7 @@ namespace DalleVik
                 }
                 else
                 {
+                    allLoadedMatches.Clear();
                     LoadData();
                 }
             }
@@ -338,7 +340,7 @@ namespace DalleVik
                     if (matches != null)
                         tempList.AddRange(matches);
 
-                    allLoadedMatches.AddRange(tempList);
+                    // Search hits are only grouped; the cache keeps the browsed matches.
                     AddMatchesToGroup(tempList);
                 }
             }

@@ -146,13 +146,16 @@ namespace DalleVik
 				IsGlobalLeaderboard = false;
 
 				// The rows are replaced only after the fetch completes, so the previous ranking
-				// stays visible until then.
-				LeaderboardItems = await Leaderboard.GetFriendsLeaderboard();
+				// stays visible until then, and only if this ranking is still the one chosen.
+				var items = await Leaderboard.GetFriendsLeaderboard();
+				if (!IsGlobalLeaderboard)
+					LeaderboardItems = items;
 
 				IsBusy = false;
 			}
 			catch (Exception ex)
 			{
+				IsBusy = false;
 				ExceptionHandler.HandleException(ex);
 			}
 		}
@@ -165,12 +168,15 @@ namespace DalleVik
 
 				IsGlobalLeaderboard = true;
 
-				LeaderboardItems = await Leaderboard.GetGlobalLeaderboard();
+				var items = await Leaderboard.GetGlobalLeaderboard();
+				if (IsGlobalLeaderboard)
+					LeaderboardItems = items;
 
 				IsBusy = false;
 			}
 			catch (Exception ex)
 			{
+				IsBusy = false;
 				ExceptionHandler.HandleException(ex);
 			}
 		}

@@ -76,11 +76,11 @@ namespace DalleVik
                     // Parameter must be the match id as a boxed int; anything else throws and
                     // reaches the handler.
                     int parameter = (int)Parameter;
+                    // loadBets clears IsBusy once its request is done.
                     loadBets(parameter);
                 }
                 finally
                 {
-                    IsBusy = false;
                     IsRefreshing = false;
                 }
             }
@@ -102,6 +102,7 @@ namespace DalleVik
             }
             catch (Exception e)
             {
+                IsBusy = false;
                 ExceptionHandler.HandleException(e);
             }
         }

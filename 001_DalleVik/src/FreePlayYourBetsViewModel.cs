@@ -72,8 +72,8 @@ namespace DalleVik
 		protected async override void LoadData()
 		{
 			try{
-				// Always fetches the first page of the user's bets.
-				List<BetActivity> response = await BetActivity.GetAllBets();
+				// Fetches the page after the bets already shown.
+				List<BetActivity> response = await BetActivity.GetAllBets(50, Bets.Count);
 				if(response == null)
 				{
 					// A null response means the load failed; the current list is kept.
@@ -82,7 +82,7 @@ namespace DalleVik
 				}else{
 					// Build the whole collection first and swap it in once, so bindings see one
 					// Bets change instead of one per item.
-					var newBets = new ObservableCollection<BetActivity>();
+					var newBets = new ObservableCollection<BetActivity>(Bets);
 					foreach (var b in response)
 					{
 						newBets.Add(b);

@@ -94,6 +94,9 @@ namespace DalleVik
 						return;
 					}
 
+					// The whole list comes at once, so it replaces what is shown.
+					StoreItems.Clear ();
+
 					foreach (StoreItem si in items) {
 						// An item shows when it has no level (0) or its level id is at most the
 						// account's level id; for example, level 2 sees levels 0, 1 and 2.

@@ -311,14 +311,14 @@ namespace DalleVik
         }
 
         /// <summary>
-        /// Replaces the backing field directly, so no GroupedMatches change notification is raised
-        /// before the reload.
+        /// Replaces the groups, which the view is told of, and loads again from the first page.
         /// </summary>
         protected override async void ReloadData()
         {
             try
             {
-                this.groupedMatches = new ObservableCollection<TeamMatchGroup>();
+                this.GroupedMatches = new ObservableCollection<TeamMatchGroup>();
+                this.CurrentPage = 1;
 
                 this.LoadData();
             }

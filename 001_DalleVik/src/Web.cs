@@ -106,18 +106,19 @@ namespace DalleVik
             }
         }
 
+        string password;
         public string Password
         {
             get
             {
                 try
                 {
-                    if (Application.Current.Properties.ContainsKey("password"))
+                    if (password == null && Application.Current.Properties.ContainsKey("password"))
                     {
                         return (string)Application.Current.Properties["password"];
                     }
 
-                    return null;
+                    return password;
                 }
                 catch (Exception e) { ExceptionHandler.HandleException(e); }
 
@@ -127,7 +128,13 @@ namespace DalleVik
             {
                 try
                 {
-                    Application.Current.Properties["password"] = value;
+                    // Only a remembered password is saved with the app's properties; otherwise it
+                    // is kept for this run alone.
+                    password = value;
+                    if (RememberPassword)
+                        Application.Current.Properties["password"] = value;
+                    else
+                        Application.Current.Properties.Remove("password");
                 }
                 catch (Exception e) { ExceptionHandler.HandleException(e); }
             }
@@ -153,6 +160,7 @@ namespace DalleVik
             set
             {
                 Application.Current.Properties["rememberPassword"] = value;
+                Password = Password;
             }
         }
 
@@ -381,7 +389,7 @@ namespace DalleVik
             catch (Exception e) { ExceptionHandler.HandleException(e); }
         }
 
-        public async Task<RequestResult> RequestDataAsync(string path, object content = null, bool strict = true, bool login = true)
+        public async Task<RequestResult> RequestDataAsync(string path, object content = null, bool strict = true, bool login = true, bool reauthenticate = true)
         {
             try
             {
@@ -408,7 +416,7 @@ namespace DalleVik
 
                         return new RequestResult(jsonResult, error);
                     }
-                    else if (error is WebAuthenticationException)
+                    else if (error is WebAuthenticationException && reauthenticate)
                     {
                         bool? result = await AuthenticateAsync();
 
@@ -431,7 +439,9 @@ namespace DalleVik
                         }
                         else if (result.HasValue && result.Value)
                         {
-                            return await RequestDataAsync(path, content, strict);
+                            // Asked once more, as the caller asked; a second authentication
+                            // error is then answered like any other error.
+                            return await RequestDataAsync(path, content, strict, login, false);
                         }
                         else if (strict)
                         {
@@ -504,6 +514,9 @@ namespace DalleVik
                     case "validation_error":
                         error = new WebValidationException(message, code, json);
                         break;
+                    default:
+                        error = new WebErrorException(message, code, json);
+                        break;
                 }
 
                 return error;
@@ -531,7 +544,7 @@ namespace DalleVik
 
                 var response = await client.PostAsync(path, postContent);
                 string data = await response.Content.ReadAsStringAsync();
-                JToken jsonResult = (JToken)JsonConvert.DeserializeObject(data);
+                JToken jsonResult = (JToken)JsonConvert.DeserializeObject(data) ?? JToken.Parse("{}");
 
                 if (jsonResult["error"] != null)
                 {

@@ -64,17 +64,26 @@ namespace DalleVik.Droid
                     // request throws.
                     facebook.SaveAccount(Context, account);
 
-                    // The signed request uses the account's token, so the profile comes back for
-                    // the user who just signed in.
-                    var request = facebook.CreateRequest("GET", new System.Uri("https://graph.facebook.com/me"), account);
-                    var response = await request.GetResponseAsync();
-                    var json = response.GetResponseText();
+                    try
+                    {
+                        // The signed request uses the account's token, so the profile comes back for
+                        // the user who just signed in.
+                        var request = facebook.CreateRequest("GET", new System.Uri("https://graph.facebook.com/me"), account);
+                        var response = await request.GetResponseAsync();
+                        var json = response.GetResponseText();
 
-                    page.SocialLoginResult.Username = account.Username;
-                    page.SocialLoginResult.Cookies = account.Cookies;
-                    page.SocialLoginResult.Properties = account.Properties;
-                    page.SocialLoginResult.Json = json;
-                    // The page is told only after every result field is filled in.
+                        page.SocialLoginResult.Username = account.Username;
+                        page.SocialLoginResult.Cookies = account.Cookies;
+                        page.SocialLoginResult.Properties = account.Properties;
+                        page.SocialLoginResult.Json = json;
+                    }
+                    catch (System.Exception e)
+                    {
+                        // Without the profile the sign-in did not succeed; the page is told so.
+                        page.SocialLoginResult.IsAuthenticated = false;
+                        ExceptionHandler.HandleException(e);
+                    }
+                    // The page is told once every result field is filled in, or the request failed.
                     await page.SocialLoginFinished();
                 }
                 else

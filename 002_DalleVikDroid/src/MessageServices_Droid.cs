@@ -29,6 +29,7 @@ namespace DalleVik.Droid
         {
             var intent = new Intent(Intent.ActionSend);
 
+            intent.PutExtra(Intent.ExtraEmail, new[] { to });
             intent.PutExtra(Intent.ExtraSubject, subject);
 
             if (isHtml)

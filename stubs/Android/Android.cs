@@ -231,6 +231,7 @@ namespace Android.Content
     {
         public const string ActionSend = "android.intent.action.SEND";
         public const string ActionView = "android.intent.action.VIEW";
+        public const string ExtraEmail = "android.intent.extra.EMAIL";
         public const string ExtraSubject = "android.intent.extra.SUBJECT";
         public const string ExtraText = "android.intent.extra.TEXT";
         public const string ExtraHtmlText = "android.intent.extra.HTML_TEXT";
@@ -255,6 +256,12 @@ namespace Android.Content
         public Intent PutExtra(string name, string value)
         {
             Extras[name] = value;
+            return this;
+        }
+
+        public Intent PutExtra(string name, string[] value)
+        {
+            Extras[name] = string.Join(",", value);
             return this;
         }
 

@@ -20,6 +20,8 @@ namespace DalleVik.Tests
 
         static ServerHost server;
 
+        static readonly System.Collections.Generic.Dictionary<string, Func<Request, System.Text.Json.Nodes.JsonNode>> failing = new();
+
         public static ServerHost Server => server ??= ServerHost.Start();
 
         public static DeviceHost Device { get; private set; }
@@ -33,6 +35,7 @@ namespace DalleVik.Tests
             LoginPage.Reset();
             File.Delete(propertiesFile);
             Server.State.Reset();
+            Answer();
             DeviceHost.SaveProperty(propertiesFile, "username", username);
             DeviceHost.SaveProperty(propertiesFile, "password", password);
             Device = DeviceHost.Start(Server.BaseUrl, propertiesFile);
@@ -59,6 +62,7 @@ namespace DalleVik.Tests
             if (Device == null || Device.IsFinished)
                 Restart();
             Server.State.Reset();
+            Answer();
             while (Device.Dialog != null)
                 Device.Do("back");
             Device.Invoke(() =>
@@ -84,6 +88,28 @@ namespace DalleVik.Tests
             });
             Device.Settle();
             return Device;
+        }
+
+        /// <summary>
+        /// The server answers the path with an error of this code until the next Begin or Restart.
+        /// </summary>
+        public static void Fail(string path, string code = "internal_error")
+        {
+            lock (Server.State.SyncRoot)
+            {
+                failing.TryAdd(path, Server.State.Routes[path]);
+                Server.State.Routes[path] = request => throw new ApiError(code, "The request failed.");
+            }
+        }
+
+        static void Answer()
+        {
+            lock (Server.State.SyncRoot)
+            {
+                foreach (var route in failing)
+                    Server.State.Routes[route.Key] = route.Value;
+                failing.Clear();
+            }
         }
 
         /// <summary>

@@ -51,15 +51,27 @@ namespace DalleVik.Tests
             Assert.Equal(($"-- {days[0]} --", $"-- {days[1]} --"), (HeadingOf("Cedar Bay Owls"), HeadingOf("Lakeside Herons")));
             Assert.Equal(days.Distinct().Count(), screen.Split('\n').Count(l => l.StartsWith("-- ")));
 
+            int herons = Regex.Matches(screen, "Herons").Count;
+            var games = (FreePlayGamesViewModel)device.Invoke(() => ((App)Xamarin.Forms.Application.Current).NavigationPage.CurrentPage.BindingContext);
             screen = device.Type("Search teams", "herons");
             Assert.DoesNotContain("Cedar Bay Owls", screen);
-            Assert.Contains("Cedar Bay Owls", device.Type("Search teams", ""));
+            // The bar's clear button sends no search: the games from before it come back, each once.
+            device.Invoke(() => games.SearchText = "");
+            screen = device.Screen();
+            Assert.Contains("Cedar Bay Owls", screen);
+            Assert.Equal(herons, Regex.Matches(screen, "Herons").Count);
 
             screen = device.Do("toggle 1");
             Assert.Contains("Ironwood Sparks | 98 | @ Lakeside Herons | 101 | Final", screen);
             Assert.DoesNotContain("Cedar Bay Owls", screen);
 
+            // Upcoming games asked for during a search leave no past game behind once it is cleared.
+            device.Type("Search teams", "herons");
             device.Do("toggle 1");
+            device.Invoke(() => games.SearchText = "");
+            Assert.DoesNotContain("Ironwood Sparks", device.Screen());
+
+            device.Type("Search teams", "");
             Assert.Contains("=== Bet ===", device.Tap("Cedar Bay Owls"));
         }
 

@@ -1,3 +1,4 @@
+using System;
 using System.Globalization;
 using System.Linq;
 using System.Text.Json.Nodes;
@@ -136,6 +137,39 @@ namespace DalleVik.Tests
             device.Do("back");
             device.Do("back");
             Assert.Contains("[1] (row) alice | follows bob", device.Tap("Activity"));
+        }
+
+        [Fact]
+        public void AFeedEntryOfAKindWithoutItsOwnShapeStillShows()
+        {
+            var device = AppSession.Begin();
+            device.Tap("Free Play");
+            lock (State.SyncRoot)
+                State.RecordActivity(8, 1, null, "amount", 25);
+            device.Tap("Activity");
+            var feed = (FreePlayActivityViewModel)CurrentPage(device).BindingContext;
+            Assert.Equal(5, device.Invoke(() => feed.Activities.Count(a => a != null)));
+        }
+
+        [Theory]
+        [InlineData(typeof(FreePlayActivityPage), "get-activity", "Free Play", "Activity")]
+        [InlineData(typeof(FreePlayLeaderboardPage), "get-leaders", "Free Play", "Leaderboard", "Friends")]
+        [InlineData(typeof(ContestLeaderboardPage), "get-leaders", "Contests", "Spring Showdown", "Leaderboard", "Friends")]
+        [InlineData(typeof(FavoritesPage), "get-favorites", "Favorites", "[ NFL ]")]
+        [InlineData(typeof(BetPage), "toggle-match-alert", "Free Play", "Football", "Stonebridge Comets", "Match Alert")]
+        [InlineData(typeof(BaseballCardPage), "toggle-follow", "Free Play", "Leaderboard", "3rd | bob", "ollow ]")]
+        [InlineData(typeof(BaseballCardTrophiesPage), "get-account-trophies", "Free Play", "Leaderboard", "3rd | bob", "View Trophies")]
+        public void AFailedRequestLeavesItsPageNotBusy(Type pageType, string path, params string[] taps)
+        {
+            var device = AppSession.Begin();
+            foreach (var tap in taps.SkipLast(1))
+                device.Tap(tap);
+            AppSession.Fail(path);
+            device.Tap(taps.Last());
+            device.Await("Something went wrong");
+            var navigation = device.Invoke(() => ((App)Application.Current).NavigationPage.Navigation);
+            var page = device.Invoke(() => navigation.NavigationStack.Concat(navigation.ModalStack).Last(p => p.GetType() == pageType));
+            Assert.False(device.Invoke(() => ((BaseViewModel)page.BindingContext).IsBusy));
         }
 
         [Fact]

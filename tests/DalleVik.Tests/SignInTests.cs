@@ -186,6 +186,17 @@ namespace DalleVik.Tests
         }
 
         [Fact]
+        public void ARequestRefusedAgainAfterSigningInAgainIsNotRepeated()
+        {
+            var device = AppSession.Begin();
+            device.Tap("Free Play");
+            AppSession.Fail("get-activity", "authentication_error");
+            device.Tap("Activity");
+            device.Await("Something went wrong");
+            Assert.Equal(2, RequestsTo("get-activity"));
+        }
+
+        [Fact]
         public void GoingToSleepForgetsAnUnrememberedPassword()
         {
             var device = OpenLogin();
@@ -193,6 +204,7 @@ namespace DalleVik.Tests
             device.Type("Username", "alice");
             device.Type("(Password)", "alice123");
             device.Await("Until The Next Game!");
+            Assert.False(device.Invoke(() => Application.Current.Properties.ContainsKey("password")));
 
             device.Stop();
             Assert.Equal("alice", Web.Instance.Username);

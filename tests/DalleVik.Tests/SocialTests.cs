@@ -52,6 +52,7 @@ namespace DalleVik.Tests
             Assert.Contains("No records found.", device.Tap("[ Search ]"));
             device.Type("Search", "CAR");
             Assert.Equal(1, Rows(device.Tap("[ Search ]")));
+            Assert.Equal(1, Rows(device.Do("scroll")));
             var asked = AppSession.Server.State.Requests.Count(r => r.Path.EndsWith("-followers"));
             Assert.Equal(24, Rows(device.Type("Search", "")));
             Assert.Equal(asked, AppSession.Server.State.Requests.Count(r => r.Path.EndsWith("-followers")));
@@ -76,6 +77,8 @@ namespace DalleVik.Tests
             Assert.Equal("message/rfc822", email.Type);
             Assert.Equal("alice invites you to DalleVik", email.Extras["android.intent.extra.SUBJECT"]);
             Assert.Contains("name alice as your referrer", email.Extras["android.intent.extra.TEXT"]);
+            device.Invoke(() => DependencyService.Get<IMessageServices>().ComposeEmail("dana@example.com", "Join", "Come play", false));
+            Assert.Equal("dana@example.com", device.StartedActivities.Last().Extras["android.intent.extra.EMAIL"]);
 
             device.Tap("Invite by Text Message");
             var text = device.StartedActivities.Last();
@@ -86,7 +89,7 @@ namespace DalleVik.Tests
             device.Tap("Tweet");
             Assert.Contains(device.Toasts, t => t.Contains("Unable to post to Facebook on this device."));
             Assert.Contains(device.Toasts, t => t.Contains("Unable to compose a Tweet on this device."));
-            Assert.Equal(started + 2, device.StartedActivities.Count);
+            Assert.Equal(started + 3, device.StartedActivities.Count);
             Assert.DoesNotContain(AppSession.Server.State.Requests, r => r.Path.StartsWith("invite-template-facebook") || r.Path.StartsWith("invite-template-twitter"));
         }
 
@@ -107,6 +110,7 @@ namespace DalleVik.Tests
             screen = device.Tap("[ Search ]");
             Assert.Equal(2, Rows(screen));
             Assert.Contains("(row) Tonight's game", screen);
+            Assert.Equal(2, Rows(device.Do("scroll")));
             Assert.Equal(12, Rows(device.Type("Search messages", "")));
 
             device.Tap("(row) Bonus points");
@@ -151,6 +155,13 @@ namespace DalleVik.Tests
             Assert.True(Eventually(() => IsFavorite(1, 2)));
             Assert.DoesNotContain("Otters | Favorite", device.Tap("(row) Pine Valley Otters"));
             Assert.True(Eventually(() => !IsFavorite(1, 2)));
+
+            // A toggle the server fails leaves the team as it was.
+            var favorites = (FavoritesViewModel)device.Invoke(() => ((App)Application.Current).NavigationPage.CurrentPage.BindingContext);
+            AppSession.Fail("toggle-favorite");
+            device.Tap("(row) Pine Valley Otters");
+            device.Await("Something went wrong");
+            Assert.False(device.Invoke(() => favorites.Favorites.Single(f => f.TeamId == 2).IsFavorite));
         }
 
         [Fact]

@@ -35,7 +35,7 @@ namespace DalleVik.Tests
             LoginPage.Reset();
             File.Delete(propertiesFile);
             Server.State.Reset();
-            Answer();
+            RestoreFailedRoutes();
             DeviceHost.SaveProperty(propertiesFile, "username", username);
             DeviceHost.SaveProperty(propertiesFile, "password", password);
             Device = DeviceHost.Start(Server.BaseUrl, propertiesFile);
@@ -62,7 +62,7 @@ namespace DalleVik.Tests
             if (Device == null || Device.IsFinished)
                 Restart();
             Server.State.Reset();
-            Answer();
+            RestoreFailedRoutes();
             while (Device.Dialog != null)
                 Device.Do("back");
             Device.Invoke(() =>
@@ -102,7 +102,7 @@ namespace DalleVik.Tests
             }
         }
 
-        static void Answer()
+        static void RestoreFailedRoutes()
         {
             lock (Server.State.SyncRoot)
             {

@@ -22,7 +22,7 @@ namespace DalleVik.Droid
         {
             base.OnElementChanged(e);
             // Every Entry gets the same fixed size and font, whatever it sets in shared code.
-            if (Control != null)
+            if (Control != null && e.NewElement != null)
             {
                 // StrokeColor
                 Control.Background.SetColorFilter(e.NewElement.TextColor.ToAndroid(), PorterDuff.Mode.SrcAtop);

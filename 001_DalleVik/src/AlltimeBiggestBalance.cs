@@ -44,8 +44,8 @@ namespace DalleVik
 		/// Keeps subscribed handlers out of formatter serialization. Only the data fields belong to
 		/// the record.
 		/// </summary>
-		[System.NonSerialized]
-		private System.ComponentModel.PropertyChangedEventHandler PropertyChangedDelegate;
+		[field: System.NonSerialized]
+		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
 		[Newtonsoft.Json.JsonPropertyAttribute ("account_id")]
 		public int AccountId {
@@ -195,41 +195,11 @@ namespace DalleVik
 			}
 		}
 
-		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged {
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			add {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine (handler2, value)));
-					// Subscribing is lock-free. Delegates are immutable, so the combined delegate
-					// is swapped in only if no other thread changed the field since it was read.
-					// Otherwise the loop retries with the newer value.
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			remove {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove (handler2, value)));
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-		}
-
 		public virtual void OnPropertyChanged (string propertyName)
 		{
 			// The delegate is read once into a local. A handler removed on another thread between
 			// the null check and the call then cannot cause a call on null.
-			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChangedDelegate);
+			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChanged);
 			if ((temp != null)) {
 				temp (this, new System.ComponentModel.PropertyChangedEventArgs (propertyName));
 			}

@@ -45,8 +45,8 @@ namespace DalleVik
 		/// <summary>
 		/// Handler lists are not data and are excluded from formatter serialization.
 		/// </summary>
-		[System.NonSerialized]
-		private System.ComponentModel.PropertyChangedEventHandler PropertyChangedDelegate;
+		[field: System.NonSerialized]
+		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
 		[Newtonsoft.Json.JsonPropertyAttribute ("account_id")]
 		public int AccountId {
@@ -225,42 +225,11 @@ namespace DalleVik
 			}
 		}
 
-		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged {
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			add {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine (handler2, value)));
-					// If another thread subscribed or unsubscribed in between, the exchange fails,
-					// and the loop rebuilds the delegate from the value it got back.
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			remove {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove (handler2, value)));
-					// Removing a handler that was never added leaves the delegate as it was, so
-					// the loop still ends. Removing the last handler sets the field to null.
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-		}
-
 		public virtual void OnPropertyChanged (string propertyName)
 		{
 			// The local copy keeps a concurrent unsubscribe from nulling the delegate between the
 			// check and the call.
-			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChangedDelegate);
+			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChanged);
 			if ((temp != null)) {
 				temp (this, new System.ComponentModel.PropertyChangedEventArgs (propertyName));
 			}

@@ -42,8 +42,8 @@ namespace DalleVik
 		[System.Diagnostics.DebuggerBrowsableAttribute (System.Diagnostics.DebuggerBrowsableState.Never)]
 		private string username;
 
-		[System.NonSerialized]
-		private System.ComponentModel.PropertyChangedEventHandler PropertyChangedDelegate;
+		[field: System.NonSerialized]
+		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged;
 
 		[Newtonsoft.Json.JsonPropertyAttribute ("account_id")]
 		public int AccountId {
@@ -220,42 +220,11 @@ namespace DalleVik
 			}
 		}
 
-		public event System.ComponentModel.PropertyChangedEventHandler PropertyChanged {
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			add {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Combine (handler2, value)));
-					// Lock-free subscribe. The new delegate is stored only if the field still
-					// holds the one that was read, and otherwise the loop retries.
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-			[System.Diagnostics.DebuggerNonUserCodeAttribute ()]
-			[System.Runtime.CompilerServices.CompilerGeneratedAttribute ()]
-			remove {
-				System.ComponentModel.PropertyChangedEventHandler handler = this.PropertyChangedDelegate;
-				System.ComponentModel.PropertyChangedEventHandler handler2;
-				do {
-					handler2 = handler;
-					System.ComponentModel.PropertyChangedEventHandler handler3 = ((System.ComponentModel.PropertyChangedEventHandler)(System.Delegate.Remove (handler2, value)));
-					// Delegate.Remove returns the original delegate when the handler is absent, so
-					// unsubscribing an unknown handler leaves the field as it was.
-					handler = System.Threading.Interlocked.CompareExchange (ref this.PropertyChangedDelegate, handler3, handler2);
-				}
-				while ((handler != handler2));
-			}
-		}
-
 		public virtual void OnPropertyChanged (string propertyName)
 		{
 			// The snapshot guarantees that the delegate invoked is the same one that passed the
 			// null check.
-			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChangedDelegate);
+			System.ComponentModel.PropertyChangedEventHandler temp = System.Threading.Volatile.Read (ref this.PropertyChanged);
 			if ((temp != null)) {
 				temp (this, new System.ComponentModel.PropertyChangedEventArgs (propertyName));
 			}

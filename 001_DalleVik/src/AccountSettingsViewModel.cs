@@ -214,7 +214,7 @@ namespace DalleVik
 				{
 					// Type ID 1 is the win-bet notification. A missing preference reads as false,
 					// and a null Account or preference list is caught and also yields false.
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 1);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.WinBet);
 					return pref != null ? pref.Email : false;
 				}
 				catch (Exception ex)
@@ -232,13 +232,13 @@ namespace DalleVik
 				
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 1);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.WinBet);
 
 					// The first time a type is switched on (or off) a preference for it is
 					// created, so the list holds at most one entry per type ID when only these
 					// setters add to it.
 					if (pref == null)
-						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = 1, Email = value });
+						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = (int)NotificationPreferenceType.WinBet, Email = value });
 					else
 						pref.Email = value;
 				}
@@ -259,7 +259,7 @@ namespace DalleVik
 			{
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 2);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.LoseBet);
 					return pref != null ? pref.Email : false;
 				}
 				catch (Exception ex)
@@ -275,10 +275,10 @@ namespace DalleVik
 
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 2);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.LoseBet);
 
 					if (pref == null)
-						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = 2, Email = value });
+						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = (int)NotificationPreferenceType.LoseBet, Email = value });
 					else
 						pref.Email = value;
 				}
@@ -297,7 +297,7 @@ namespace DalleVik
 			{
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 3);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.NewFollower);
 					return pref != null ? pref.Email : false;
 				}
 				catch (Exception ex)
@@ -313,10 +313,10 @@ namespace DalleVik
 
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 3);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.NewFollower);
 
 					if (pref == null)
-						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = 3, Email = value });
+						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = (int)NotificationPreferenceType.NewFollower, Email = value });
 					else
 						pref.Email = value;
 				}
@@ -335,7 +335,7 @@ namespace DalleVik
 			{
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 4);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.Comment);
 					return pref != null ? pref.Email : false;
 				}
 				catch (Exception ex)
@@ -351,10 +351,10 @@ namespace DalleVik
 
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 4);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.Comment);
 
 					if (pref == null)
-						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = 4, Email = value });
+						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = (int)NotificationPreferenceType.Comment, Email = value });
 					else
 						pref.Email = value;
 				}
@@ -373,7 +373,7 @@ namespace DalleVik
 			{
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 5);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.Money);
 					return pref != null ? pref.Email : false;
 				}
 				catch (Exception ex)
@@ -389,10 +389,10 @@ namespace DalleVik
 
 				try
 				{
-					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == 5);
+					var pref = Account.NotificationPreferences.FirstOrDefault(x => x.NotificationTypeID == (int)NotificationPreferenceType.Money);
 
 					if (pref == null)
-						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = 5, Email = value });
+						Account.NotificationPreferences.Add(new NotificationPreference { NotificationTypeID = (int)NotificationPreferenceType.Money, Email = value });
 					else
 						pref.Email = value;
 				}
@@ -547,14 +547,14 @@ namespace DalleVik
 				try
 				{
 	                // Checked in the order decimal, money line, fraction, so if more than one flag
-	                // were set the last wins (fraction = 3). With none set, OddsFormatID keeps
+	                // were set the last wins (fraction). With none set, OddsFormatID keeps
 	                // whatever the loaded account had.
 	                if (oddsFormatDecimal)
-	                    Account.OddsFormatID = 1;
+	                    Account.OddsFormatID = (int)OddsFormat.Decimal;
 	                if (oddsFormatMoneyLine)
-	                    Account.OddsFormatID = 2;
+	                    Account.OddsFormatID = (int)OddsFormat.MoneyLine;
 	                if (oddsFormatFraction)
-	                    Account.OddsFormatID = 3;
+	                    Account.OddsFormatID = (int)OddsFormat.Fraction;
 	                // Validation failures from the server are shown to the user as an alert; any
 	                // other exception goes to the general handler.
 	                var result = await DalleVik.Account.SaveAccount(Account);

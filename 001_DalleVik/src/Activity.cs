@@ -48,7 +48,7 @@ namespace DalleVik
             // null.
             if (requestResult.Exception != null)
             {
-                return default(List<ActivityData>);
+                return null;
             }
 
             // The response must hold an "activities" key. If it is missing, the indexer fails

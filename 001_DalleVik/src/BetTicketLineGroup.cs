@@ -68,7 +68,7 @@ namespace DalleVik
 			set {
 				// Compares references, not Match equality, so only a different instance raises a
 				// notification.
-				if ((object)match == (object)value)
+				if (match == value)
 					return;
 				match = value;
 				OnPropertyChanged (new PropertyChangedEventArgs ("Match"));

@@ -18,8 +18,6 @@ namespace DalleVik
 
 		public static async Task<List<FollowAccount>> GetFollowers(int limit, int offset)
 		{
-			List<FollowAccount> followers = new List<FollowAccount>();
-
 			// Paging is passed straight to the server; the list returned is whatever the server
 			// sends for this limit and offset.
 			RequestResult response = await Web.Instance.RequestDataAsync("get-followers", new
@@ -39,9 +37,7 @@ namespace DalleVik
 			string followJson = response.Data ["follow"].ToString();
 			List<FollowAccount> accounts = JsonConvert.DeserializeObject<List<FollowAccount>> (followJson);
 
-			followers = accounts;
-
-			return followers;
+			return accounts;
 		}
 
 		/// <summary>
@@ -50,8 +46,6 @@ namespace DalleVik
 		/// </summary>
 		public static async Task<List<FollowAccount>> GetFollowing(int limit, int offset)
 		{
-			List<FollowAccount> following = new List<FollowAccount>();
-
 			RequestResult response = await Web.Instance.RequestDataAsync("get-following", new
 			{
 				limit = limit,
@@ -65,9 +59,7 @@ namespace DalleVik
 			string followJson = response.Data ["follow"].ToString();
 			List<FollowAccount> accounts = JsonConvert.DeserializeObject<List<FollowAccount>> (followJson);
 
-			following = accounts;
-
-			return following;
+			return accounts;
 		}
 
 		/// <summary>
@@ -76,8 +68,6 @@ namespace DalleVik
 		/// </summary>
 		public static async Task<List<FollowAccount>> SearchFollowing(string searchTerms)
 		{
-			List<FollowAccount> followers = new List<FollowAccount>();
-
 			RequestResult response = await Web.Instance.RequestDataAsync("search-following", new
 			{
 				search = searchTerms
@@ -90,15 +80,11 @@ namespace DalleVik
 			string followJson = response.Data ["follow"].ToString();
 			List<FollowAccount> accounts = JsonConvert.DeserializeObject<List<FollowAccount>> (followJson);
 
-			followers = accounts;
-
-			return followers;
+			return accounts;
 		}
 
 		public static async Task<List<FollowAccount>> SearchFollowers(string searchTerms)
 		{
-			List<FollowAccount> following = new List<FollowAccount>();
-
 			RequestResult response = await Web.Instance.RequestDataAsync("search-followers", new
 			{
 				search = searchTerms
@@ -111,9 +97,7 @@ namespace DalleVik
 			string followJson = response.Data ["follow"].ToString();
 			List<FollowAccount> accounts = JsonConvert.DeserializeObject<List<FollowAccount>> (followJson);
 
-			following = accounts;
-
-			return following;
+			return accounts;
 		}
 
 		/// <summary>
@@ -122,8 +106,6 @@ namespace DalleVik
 		/// </summary>
 		public static async Task<List<FollowAccount>> SearchFollowAccounts(string searchTerms)
 		{
-			List<FollowAccount> result = new List<FollowAccount>();
-
 			RequestResult response = await Web.Instance.RequestDataAsync("search-accounts", new
 			{
 				search = searchTerms,
@@ -136,9 +118,7 @@ namespace DalleVik
 			string accountJson = response.Data ["accounts"].ToString();
 			List<FollowAccount> accounts = JsonConvert.DeserializeObject<List<FollowAccount>> (accountJson);
 
-			result = accounts;
-
-			return result;
+			return accounts;
 		}
 	}
 }

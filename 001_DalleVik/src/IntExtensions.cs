@@ -16,9 +16,7 @@ namespace DalleVik
         {
             try
             {
-                decimal number2 = (decimal)number;
-
-                return number2.Abbreviated();
+                return ((decimal)number).Abbreviated();
             }
             catch (Exception ex)
             {

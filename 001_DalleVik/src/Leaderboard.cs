@@ -138,8 +138,7 @@ namespace DalleVik
 			var response = result.Data.ToString();
 			Leaderboard board = JsonConvert.DeserializeObject<Leaderboard>(response);
 
-			var r = board.Leaders == null || board.Leaders.Count == 0 ? null: board.Leaders[0];
-			return r;
+			return board.Leaders == null || board.Leaders.Count == 0 ? null: board.Leaders[0];
 		}		
 		public event PropertyChangedEventHandler PropertyChanged;
 

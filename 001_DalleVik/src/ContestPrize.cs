@@ -59,13 +59,13 @@ namespace DalleVik
 			if (result.Exception != null) { return null; }
 
 			// Deserialize the result type
-			var contestPrizes = result.Data["contest_prizes"].ToString();
+			var prizesJson = result.Data["contest_prizes"].ToString();
 			// The server answers with a list even for a single id, so the first entry is taken,
 			// giving null when the list is empty.
-			var contests = JsonConvert.DeserializeObject<List<ContestPrize>>(contestPrizes);
+			var prizes = JsonConvert.DeserializeObject<List<ContestPrize>>(prizesJson);
 
 			// Return result
-			return contests.FirstOrDefault();
+			return prizes.FirstOrDefault();
 		}
 
 
@@ -78,11 +78,11 @@ namespace DalleVik
 			if (result.Exception != null) { return null; }
 
 			// Deserialize the result type
-			var contestPrizes = result.Data["contest_prizes"].ToString();
-			var contests = JsonConvert.DeserializeObject<List<ContestPrize>>(contestPrizes);
+			var prizesJson = result.Data["contest_prizes"].ToString();
+			var prizes = JsonConvert.DeserializeObject<List<ContestPrize>>(prizesJson);
 
 			// Return result
-			return contests;
+			return prizes;
 		}
 		#endregion
 	}

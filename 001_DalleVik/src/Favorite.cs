@@ -358,14 +358,14 @@ namespace DalleVik
             }
             else
             {
-                string cacheString = results.Data["favorites"].ToString();
+                string favoritesJson = results.Data["favorites"].ToString();
                 // Json.NET fills the new objects through the setters. They have no subscribers
                 // yet, so no change notices are raised.
-                List<Favorite> cached = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Favorite>>(cacheString);
+                List<Favorite> favorites = Newtonsoft.Json.JsonConvert.DeserializeObject<List<Favorite>>(favoritesJson);
 
                 // Virtual teams are dropped, so the returned list can be shorter than the server's
                 // list.
-                return cached.Where(f => !f.IsVirtual).ToList();
+                return favorites.Where(f => !f.IsVirtual).ToList();
             }
         }
 

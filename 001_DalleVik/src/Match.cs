@@ -1376,7 +1376,7 @@ namespace DalleVik {
 				if (this.SportId != null) {
 					// Only sport ids 3 and 4 use the location. A null SportId or any other id
 					// shows the team name.
-					if (this.SportId == 3 || this.SportId == 4) // college football or college basketball
+					if (this.SportId == (int)SportType.NCAAF || this.SportId == (int)SportType.NCAAB)
 						return this.HometeamLocation;
 				}
 				return this.HometeamName;
@@ -1390,7 +1390,7 @@ namespace DalleVik {
 		public string AwayteamDisplayName {
 			get {
 				if (this.SportId != null) {
-					if (this.SportId == 3 || this.SportId == 4) // college football or college basketball
+					if (this.SportId == (int)SportType.NCAAF || this.SportId == (int)SportType.NCAAB)
 						return this.AwayteamLocation;
 				}
 				return this.AwayteamName;
@@ -1539,7 +1539,7 @@ namespace DalleVik {
 				// Only SportId 1 shows ties. For example, 10 wins, 6 losses and 1 tie give
 				// "10-6-1" for SportId 1 and "10-6" otherwise. A null count prints as empty, such
 				// as "10-6-".
-				if (this.SportId == 1)
+				if (this.SportId == (int)SportType.NFL)
 					return string.Format("{0}-{1}-{2}", this.AwayteamWins, this.AwayteamLosses, this.AwayteamTies);
 				else
 					return string.Format("{0}-{1}", this.AwayteamWins, this.AwayteamLosses);
@@ -1552,7 +1552,7 @@ namespace DalleVik {
 		/// <value>The hometeam record.</value>
 		public string HometeamRecord {
 			get {
-				if (this.SportId == 1)
+				if (this.SportId == (int)SportType.NFL)
 					return string.Format("{0}-{1}-{2}", this.HometeamWins, this.HometeamLosses, this.HometeamTies);
 				else
 					return string.Format("{0}-{1}", this.HometeamWins, this.HometeamLosses);
@@ -1566,13 +1566,13 @@ namespace DalleVik {
 		[JsonIgnore]
 		public string Icon {
 			get {
-				if (this.SportId == 1 || this.SportId == 3) // NFL or NCAA FB
+				if (this.SportId == (int)SportType.NFL || this.SportId == (int)SportType.NCAAF)
 					return "football.png";
-				if (this.SportId == 2 || this.SportId == 4) // NBA or NCAA BB
+				if (this.SportId == (int)SportType.NBA || this.SportId == (int)SportType.NCAAB)
 					return "basketball.png";
-				if (this.SportId == 5)
+				if (this.SportId == (int)SportType.MLB)
 					return "baseball.png";
-				if (this.SportId == 6)
+				if (this.SportId == (int)SportType.NHL)
 					return "hockey.png";
 				// An unknown or null SportId yields no icon, so views binding it must tolerate
 				// null.
@@ -1590,9 +1590,9 @@ namespace DalleVik {
 				// A tie, or a missing score on either side, makes both winner flags false, so
 				// neither score is highlighted.
 				if (this.Completed) {
-					var hs = this.HometeamScore;
-					var das = this.AwayteamScore;
-					return hs != null && das != null && hs.Value > das.Value;
+					var homeScore = this.HometeamScore;
+					var awayScore = this.AwayteamScore;
+					return homeScore != null && awayScore != null && homeScore.Value > awayScore.Value;
 				}
 				return false;
 			}
@@ -1606,9 +1606,9 @@ namespace DalleVik {
 		public bool CompletedAwayWinner {
 			get {
 				if (this.Completed) {
-					var das = this.AwayteamScore;
-					var hs = this.HometeamScore;
-					return das != null && hs != null && das.Value > hs.Value;
+					var awayScore = this.AwayteamScore;
+					var homeScore = this.HometeamScore;
+					return awayScore != null && homeScore != null && awayScore.Value > homeScore.Value;
 				}
 				return false;
 			}
@@ -1659,29 +1659,29 @@ namespace DalleVik {
 					// negative home spread marks the home team as favourite. Otherwise, including
 					// a zero or missing home spread, the away name and away spread are used
 					// whatever their sign.
-					var teamThing = string.Empty;
-					decimal? lineThing;
+					var teamName = string.Empty;
+					decimal? spread;
 					if (this.LineSpreadHomeValue != null) {
 						if (this.LineSpreadHomeValue.Value < 0) {
-							teamThing = this.HometeamName ?? string.Empty;
-							lineThing = this.LineSpreadHomeValue;
+							teamName = this.HometeamName ?? string.Empty;
+							spread = this.LineSpreadHomeValue;
 						} else {
-							teamThing = this.AwayteamName ?? string.Empty;
-							lineThing = this.LineSpreadAwayValue;
+							teamName = this.AwayteamName ?? string.Empty;
+							spread = this.LineSpreadAwayValue;
 						}
 					} else {
-						teamThing = this.AwayteamName ?? string.Empty;
-						lineThing = this.LineSpreadAwayValue;
+						teamName = this.AwayteamName ?? string.Empty;
+						spread = this.LineSpreadAwayValue;
 					}
-					// Names are cut to their first four characters and uppercased. teamThing is
+					// Names are cut to their first four characters and uppercased. teamName is
 					// never null here because each branch coalesces it to empty text.
-					if (!teamThing.IsNullOrWhiteSpace () && teamThing.Length > 4)
-						teamThing = teamThing.Substring (0, 4);
-					teamThing = teamThing.ToUpper ();
+					if (!teamName.IsNullOrWhiteSpace () && teamName.Length > 4)
+						teamName = teamName.Substring (0, 4);
+					teamName = teamName.ToUpper ();
 					// Either spread being present is enough to build the text. With neither, the
 					// second line stays blank before the start.
 					if (this.LineSpreadHomeValue != null || this.LineSpreadAwayValue != null)
-						return string.Format ("{0} {1:0.0}  O/U {2}", teamThing, lineThing, this.LineOverValue);
+						return string.Format ("{0} {1:0.0}  O/U {2}", teamName, spread, this.LineOverValue);
 					return string.Empty;
 				}
 			}

@@ -109,7 +109,7 @@ namespace DalleVik
 		}
 
 		[Newtonsoft.Json.JsonPropertyAttribute ("biggest_balance_date")]
-		public string BiggestBalance_date {
+		public string BiggestBalanceDate {
 			get {
 				return this.biggest_balance_date;
 			}
@@ -118,7 +118,7 @@ namespace DalleVik
 					return;
 				}
 				this.biggest_balance_date = value;
-				this.OnPropertyChanged ("BiggestBalance_date");
+				this.OnPropertyChanged ("BiggestBalanceDate");
 			}
 		}
 

@@ -86,8 +86,8 @@ namespace DalleVik
 					{
 						accounts = value;
 						OnPropertyChanged("Accounts");
-						// "Account" is raised as well as "Accounts"; no property named Account is
-						// shown in this class.
+						// "Account" is raised as well as "Accounts"; this class has no Account
+						// property.
 						OnPropertyChanged("Account");
 					}
 				}
@@ -270,7 +270,7 @@ namespace DalleVik
 		{
 			try
 			{
-				// Skips loading while busy; LoadData itself never sets IsBusy in the shown code. A
+				// Skips loading while busy; LoadData itself never sets IsBusy. A
 				// search has no further pages.
 				if (IsBusy || !string.IsNullOrWhiteSpace(SearchText))
 					return;
@@ -292,8 +292,8 @@ namespace DalleVik
 		{
 			try
 			{
-				// A fresh collection drops the old items, so the offset passed to GetAccounts
-				// restarts at zero.
+				// A fresh collection drops the old items, so the offset passed to GetFollowers
+				// or GetFollowing restarts at zero.
 				Accounts = new ObservableCollection<FollowAccount>();
 				if (!string.IsNullOrWhiteSpace(SearchText))
 					SearchData();

@@ -79,8 +79,7 @@ namespace DalleVik
 		}
 
 		/// <summary>
-		/// Adds to the current list rather than replacing it, so calling it twice shows each item
-		/// twice unless the list was cleared first.
+		/// Replaces the items shown with the store's current list.
 		/// </summary>
 		protected override async void LoadData ()
 		{

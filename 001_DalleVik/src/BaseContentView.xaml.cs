@@ -38,7 +38,7 @@ namespace DalleVik
 		public NavigationPage NavigationPage{
 			get{
 				try{
-					return (Xamarin.Forms.NavigationPage)((App)Xamarin.Forms.Application.Current).NavigationPage;
+					return ((App)Xamarin.Forms.Application.Current).NavigationPage;
 				}catch(Exception ex) {
 					ExceptionHandler.HandleException(ex);
 				}

@@ -148,9 +148,7 @@ namespace DalleVik
 		{
 			try {
 				IsBusy = true;
-				Account workingAccount = Account;
-
-				workingAccount.Following = await Account.ToggleAccountFollow (account.AccountID);
+				Account.Following = await Account.ToggleAccountFollow (account.AccountID);
 
 				// Neither button shows on the viewer's own card. Otherwise exactly one shows,
 				// matching the new follow state.

@@ -99,16 +99,16 @@ namespace DalleVik
 
                 if (filteredBets.Count > 0)
                 {
-                    foreach (BetActivity bf in filteredBets)
+                    foreach (BetActivity betActivity in filteredBets)
                     {
-                        foreach (BetResult betResult in bf.Results)
+                        foreach (BetResult betResult in betActivity.Results)
                         {
                             // Only "Lose" gets the negative style. "Win" and any other value,
                             // including null, share the zero style.
                             betResult.ResultClass = betResult.Result == "Win" ? "bigText profitTextZero" : betResult.Result == "Lose" ? "bigText profitTextNegative" : "bigText profitTextZero";
                         }
 
-                        Bets.Add (bf);
+                        Bets.Add (betActivity);
                     }
                 }
             }

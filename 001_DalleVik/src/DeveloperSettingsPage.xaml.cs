@@ -3,7 +3,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DalleVik
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Skip)]
+    [XamlCompilation(XamlCompilationOptions.Skip)]
     public partial class DeveloperSettingsPage : BaseContentPage
     {
         public DeveloperSettingsPage()

@@ -75,9 +75,9 @@ namespace DalleVik
 
                     // Parameter must be the match id as a boxed int; anything else throws and
                     // reaches the handler.
-                    int parameter = (int)Parameter;
+                    int matchId = (int)Parameter;
                     // loadBets clears IsBusy once its request is done.
-                    loadBets(parameter);
+                    loadBets(matchId);
                 }
                 finally
                 {

@@ -158,9 +158,9 @@ namespace DalleVik
                 return null;
             }
 
-            string matches = result.Data["games"].ToString();
+            string matchesJson = result.Data["games"].ToString();
 
-            return JsonConvert.DeserializeObject<List<TeamMatch>>(matches);
+            return JsonConvert.DeserializeObject<List<TeamMatch>>(matchesJson);
         }
     }
 }

@@ -4,7 +4,7 @@ using Xamarin.Forms.Xaml;
 
 namespace DalleVik
 {
-    [XamlCompilationAttribute(XamlCompilationOptions.Skip)]
+    [XamlCompilation(XamlCompilationOptions.Skip)]
     public partial class WebViewPage : BaseContentPage
     {
         public WebViewPage()
